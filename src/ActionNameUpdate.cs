@@ -1,0 +1,54 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace telnotia
+{
+    public class ActionNameUpdate : Node
+    {
+        // 제스처 이름 업데이트 기능 전달 void Action(string actionName) 전달
+        public static Action<string> onUpdateActionName = null;
+        // 제스처 이름 업데이트 기능 비활성화 기능 전달 void Action() 전달
+        public static Action onRemoveActionName = null;
+
+        [HideInInspector]
+        public string actionName = default;
+
+        protected override void DrawProperties()
+        {
+        }
+
+        public override void Reinit()
+        {
+            base.Reinit();
+
+            if (onRemoveActionName != null)
+            {
+                onRemoveActionName();
+            }
+        }
+
+        public override void Process()
+        {
+            if (IsCompleted)
+            {
+                return;
+            }
+            
+            if (onUpdateActionName != null)
+            {
+                onUpdateActionName(actionName);    
+            }
+
+            IsCompleted = true;
+        }
+
+        public override void FastProcess()
+        {
+            if (onRemoveActionName != null)
+            {
+                onRemoveActionName();
+            }
+        }
+    }
+}

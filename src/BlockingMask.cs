@@ -1,0 +1,10 @@
+/*
+ * Empty component that adds no behaviour beyond being attachable.
+ */
+using UnityEngine;
+ namespace telnotia
+{
+	public class BlockingMask : MonoBehaviour
+	{
+	}
+}

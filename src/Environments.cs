@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace telnotia
+{
+    public class Environments : Node
+    {
+        protected override void DrawProperties()
+        {
+        }
+    }
+}

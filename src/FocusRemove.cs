@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace telnotia
+{
+    /// <summary>
+    /// Focus Remove node
+    /// </summary>
+    public class FocusRemove : Node
+    {
+        protected override void DrawProperties()
+        {
+        }
+    }
+}

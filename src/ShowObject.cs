@@ -1,0 +1,64 @@
+using UnityEngine;
+
+namespace telnotia
+{
+        public class ShowObject : Node
+        {
+                #region "Declaration"
+
+                [HideInInspector] public GameObject target;
+                [HideInInspector] public float delay;
+
+                #endregion
+
+                #region "Protected Methods"
+
+                public override void Initialize(int id, Vector2 position, object nodeType, ConnectionInternal.ConnectionType connectionType, Vector2 bound, int labelWidth, Color color)
+                {
+                }
+
+                protected override void DrawProperties()
+                {
+                }
+
+                public override void Reinit()
+                {
+                        base.Reinit();
+                }
+
+                public override void Process()
+                {
+                        if (IsCompleted) return;
+
+                        if (onlyOnce) return;
+
+                        onlyOnce = true;
+
+                        if (target == null) 
+                        {
+                                Debug.Log("ShowObject> target not assigned.");
+                                IsCompleted = true;
+                                onlyOnce = false;
+                                return;
+                        }
+
+                        CancelInvoke();
+                        Invoke("Show", delay/1000.0f);
+                }
+
+                #endregion
+
+                private void Show()
+                {
+                        if (target != null) target.SetActive(true);
+
+                        IsCompleted = true;
+                        onlyOnce = false;
+                }
+
+                public override void FastProcess()
+                {
+                        if (target != null) target.SetActive(true);
+                }
+        }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace telnotia
+{
+        public class UnitEnd : Node
+        {
+                protected override void DrawProperties()
+                {
+                }
+        }
+}
