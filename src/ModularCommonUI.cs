@@ -682,7 +682,7 @@ namespace telnotia
 
             foreach (Node node in nodes)
             {
-                if ((node as FlowStart).assemblyType == FlowStart.AssemblyType.Disassemble)
+                if ((node as FlowStart).assemblyType == UICommandState.ProcessState.Disassemble)
                 {
                     assemSliderUnits.Clear();
                     dataHolder.FindUnitNodes(node, ref disassemSliderUnits);

@@ -161,7 +161,7 @@ namespace telnotia
 
         private void ProcessCommand()
         {
-            if (GetCommandState() == UICommandState.CommandState.Normalized)
+            if (GetCommandState() == UICommandState.CommandState.Collapsed)
             {
                 commandStates[(int)UICommandState.UICommandType.Command].Twinkle();
             }
@@ -188,7 +188,7 @@ namespace telnotia
                 orbitalCameraController.Interactable = false;
             }
 
-            if (textInfo.GetFullListState() == UITextInfo.FullListState.Normalized &&
+            if (textInfo.GetFullListState() == UITextInfo.FullListState.Hide &&
                 !isSliderControl &&
                 !detailPopupInfo.ShowDetailPopup &&
                 !isExitPopup)
@@ -538,9 +538,9 @@ namespace telnotia
 
             UICommandState.CommandState currentState = GetCommandState();
 
-            SetCommandState(currentState == UICommandState.CommandState.Normalized ?
+            SetCommandState(currentState == UICommandState.CommandState.Collapsed ?
                             UICommandState.CommandState.Expanded :
-                            UICommandState.CommandState.Normalized);
+                            UICommandState.CommandState.Collapsed);
             SetSprite(UICommandState.UICommandType.Command);
 
             OnCommand();
@@ -687,8 +687,8 @@ namespace telnotia
             PlayClickSound();
 
             UITextInfo.FullListState state = textInfo.GetFullListState();
-            textInfo.SetFullListState(state == UITextInfo.FullListState.Normalized ?
-                                      UITextInfo.FullListState.Expanded : UITextInfo.FullListState.Normalized);
+            textInfo.SetFullListState(state == UITextInfo.FullListState.Hide ?
+                                      UITextInfo.FullListState.Show : UITextInfo.FullListState.Hide);
 
             textInfo.SetSprite();
 

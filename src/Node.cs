@@ -17,10 +17,10 @@ namespace telnotia
                 {
                         __Initialize(id, position, nodeType, connectionType, bound, labelWidth, color);
 
-                        if (connectType == ConnectionInternal.ConnectionType.Both || connectType == ConnectionInternal.ConnectionType.In)
+                        if (connectType == ConnectionInternal.ConnectionType.Both || connectType == ConnectionInternal.ConnectionType.Input)
                                 inPoint.node = this;
 
-                        if (connectType == ConnectionInternal.ConnectionType.Both || connectType == ConnectionInternal.ConnectionType.Out)
+                        if (connectType == ConnectionInternal.ConnectionType.Both || connectType == ConnectionInternal.ConnectionType.Output)
                                 outPoint.node = this;
 
                         ResetSnapSides();

@@ -119,7 +119,7 @@ namespace telnotia
                 Vector2 pos = new Vector2(0, 0);
                 switch (VRManager.deviceType)
                 {
-                    case VRManager.DeviceType.Valve:
+                    case VRManager.DeviceType.Vive:
                         pos = VRInput.VRKeyPosition(VRInput.VRKeyCode.PadPosition, Valve.VR.SteamVR_Input_Sources.RightHand);
                         break;
                     case VRManager.DeviceType.Oculus:
@@ -140,7 +140,7 @@ namespace telnotia
                         
                 switch (VRManager.deviceType)
                 {
-                    case VRManager.DeviceType.Valve:
+                    case VRManager.DeviceType.Vive:
                         magnitudeConst = 100.0f;
                         break;
                     case VRManager.DeviceType.Oculus:
@@ -172,7 +172,7 @@ namespace telnotia
                 Vector2 pos = new Vector2(0, 0);
                 switch (VRManager.deviceType)
                 {
-                    case VRManager.DeviceType.Valve:
+                    case VRManager.DeviceType.Vive:
                         pos = VRInput.VRKeyPosition(VRInput.VRKeyCode.PadPosition,Valve.VR.SteamVR_Input_Sources.LeftHand);
                         break;
                     case VRManager.DeviceType.Oculus:
@@ -191,7 +191,7 @@ namespace telnotia
 
                 switch (VRManager.deviceType)
                 {
-                    case VRManager.DeviceType.Valve:
+                    case VRManager.DeviceType.Vive:
                         zoomVal = GetZoomCurve() * 100.0f;
                         break;
                     case VRManager.DeviceType.Oculus:

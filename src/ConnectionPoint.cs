@@ -1,0 +1,11 @@
+using System;
+
+namespace telnotia
+{
+    // One side of a node that connections attach to.
+    [Serializable]
+    public class ConnectionPoint
+    {
+        public Node node;
+    }
+}

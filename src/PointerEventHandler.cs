@@ -1,0 +1,4 @@
+namespace telnotia
+{
+    public delegate void PointerEventHandler(PointerEventArgs e);
+}
