@@ -149,15 +149,16 @@ namespace UnityEngine
         /// <summary>Host: the one-shots still sounding, each lasting its clip's length.</summary>
         public List<(AudioClip clip, float left)> oneShots { get; } = new List<(AudioClip, float)>();
         public AudioClip clip { get; set; }
-        public bool isPlaying { get; private set; }
+        bool playing;
+        public bool isPlaying => playing || oneShots.Count > 0;
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float volume { get; set; } = 1;
         public bool mute { get; set; }
-        public void Play() { if (clip == null) return; isPlaying = true; played = 0; }
-        public void Pause() => isPlaying = false;
-        public void UnPause() => isPlaying = clip != null;
-        public void Stop() { isPlaying = false; played = 0; }
+        public void Play() { if (clip == null) return; playing = true; played = 0; }
+        public void Pause() => playing = false;
+        public void UnPause() => playing = clip != null;
+        public void Stop() { playing = false; played = 0; oneShots.Clear(); }
         public void PlayOneShot(AudioClip clip) { if (clip != null) oneShots.Add((clip, clip.length)); }
 
         internal void Tick(float dt)
@@ -167,9 +168,9 @@ namespace UnityEngine
                 float left = oneShots[i].left - dt;
                 if (left <= 0) oneShots.RemoveAt(i); else oneShots[i] = (oneShots[i].clip, left);
             }
-            if (!isPlaying) return;
+            if (!playing) return;
             played += dt;
-            if (!loop && played >= clip.length) { isPlaying = false; played = 0; }
+            if (!loop && played >= clip.length) { playing = false; played = 0; }
         }
     }
 }

@@ -105,9 +105,12 @@ namespace UnityEngine
         /// <summary>Loads a scene now: builds it and raises sceneLoaded.</summary>
         public static void LoadSceneNow(string sceneName)
         {
-            foreach (var g in objects.Where(g => g.transform.parent == null && !g.keep).ToArray()) DestroyNow(g);
             if (!builders.TryGetValue(sceneName, out var build))
-                throw new InvalidOperationException("Scene '" + sceneName + "' couldn't be loaded: no builder registered.");
+            {
+                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");
+                return;
+            }
+            foreach (var g in objects.Where(g => g.transform.parent == null && !g.keep).ToArray()) DestroyNow(g);
             ActiveScene = sceneName;
             loading++;
             try { build(); }

@@ -48,7 +48,6 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequest : IDisposable
     {
-        static readonly HttpClient client = new HttpClient();
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         Task task;
@@ -86,7 +85,7 @@ namespace UnityEngine.Networking
             {
                 if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) || !url.Contains("://"))
                 {
-                    string path = url.Contains("://") ? new Uri(url).LocalPath : url;
+                    string path = url.Contains("://") ? "/" + Uri.UnescapeDataString(url.Substring(7).TrimStart('/')) : url;
                     if (!File.Exists(path)) { Fail("Cannot connect to destination host", true); return; }
                     byte[] data = File.ReadAllBytes(path);
                     expected = data.Length;
@@ -104,6 +103,7 @@ namespace UnityEngine.Networking
                             msg.Content.Headers.Remove(h.Key);
                             msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                         }
+                    using var client = new HttpClient(); // picks up HttpClient.DefaultProxy as set now
                     using var response = await client.SendAsync(msg, HttpCompletionOption.ResponseHeadersRead, cancel.Token);
                     responseCode = (long)response.StatusCode;
                     expected = response.Content.Headers.ContentLength ?? -1;

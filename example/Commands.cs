@@ -1,0 +1,98 @@
+// The user's devices, as typed lines: click, hover, type, key, wait, show, quit.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace ModularClient.Example
+{
+    public static class Commands
+    {
+        public const string Help =
+            "commands: click <object> | hover <object> | type <object> <text> | key <KeyCode>[+<KeyCode>...] | wait <seconds> | show | quit";
+
+        /// <summary>Carries out one command line; false when the user quits.</summary>
+        public static bool Execute(string line, TextWriter output)
+        {
+            string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return true;
+            string arg = words.Length > 1 ? words[1] : "";
+            switch (words[0])
+            {
+                case "click": return Target(arg, output, go => Click(go));
+                case "hover": return Target(arg, output, go => Hover(go));
+                case "type":
+                    return Target(arg, output, go =>
+                    {
+                        var field = go.GetComponent<InputField>();
+                        field.Select();
+                        field.text = words.Length > 2 ? words[2] : "";
+                    });
+                case "key": Key(arg.Split('+').Select(k => Enum.Parse<KeyCode>(k, true)).ToArray()); return true;
+                case "wait": Host.Run(float.Parse(arg, CultureInfo.InvariantCulture)); return true;
+                case "show": Show(output); return true;
+                case "quit": return false;
+                default: output.WriteLine(Help); return true;
+            }
+        }
+
+        static bool Target(string name, TextWriter output, Action<GameObject> act)
+        {
+            var go = GameObject.Find(name);
+            if (go == null) output.WriteLine("no active object named '" + name + "'");
+            else act(go);
+            Host.Run(0.1f);
+            return true;
+        }
+
+        static PointerEventData Pointer(GameObject go) =>
+            new PointerEventData(EventSystem.current) { pointerEnter = go, pointerPress = go, position = go.transform.position };
+
+        /// <summary>Pointer enter, down, up, click and exit, as the event system delivers them.</summary>
+        public static void Click(GameObject go)
+        {
+            var e = Pointer(go);
+            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerEnterHandler);
+            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerClickHandler);
+            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerExitHandler);
+        }
+
+        public static void Hover(GameObject go)
+        {
+            var e = Pointer(go);
+            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerEnterHandler);
+            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerExitHandler);
+        }
+
+        /// <summary>Presses the keys together for one frame, then releases them.</summary>
+        public static void Key(params KeyCode[] keys)
+        {
+            foreach (var k in keys) Input.SetKey(k, true);
+            Engine.Step(Host.FrameSeconds);
+            foreach (var k in keys) Input.SetKey(k, false);
+            Engine.Step(Host.FrameSeconds);
+        }
+
+        /// <summary>Prints the scene's active texts and widget states, the overlays and the sound.</summary>
+        public static void Show(TextWriter output)
+        {
+            output.WriteLine("== scene " + Engine.ActiveScene);
+            foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>())
+                if (t.text.Length > 0 && t.GetComponentInParent<InputField>() == null) output.WriteLine($"  {t.transform.parent?.name}/{t.name}: {t.text}");
+            foreach (var f in UnityEngine.Object.FindObjectsOfType<InputField>())
+                output.WriteLine($"  {f.name}: [{f.text}]" + (f.isFocused ? " (focused)" : ""));
+            foreach (var t in UnityEngine.Object.FindObjectsOfType<Toggle>())
+                output.WriteLine($"  {t.name}: " + (t.isOn ? "on" : "off"));
+            foreach (var s in UnityEngine.Object.FindObjectsOfType<Slider>())
+                output.WriteLine($"  {s.name}: {s.value.ToString(CultureInfo.InvariantCulture)} / {s.maxValue.ToString(CultureInfo.InvariantCulture)}");
+            foreach (var text in GUI.drawn.Where(d => d.Length > 0)) output.WriteLine("  overlay: " + text);
+            foreach (var a in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+                output.WriteLine($"  sound: music {(a.isPlaying && a.clip != null ? a.clip.name : "-")}, effects [{string.Join(", ", a.oneShots.Select(o => o.clip.name))}]");
+        }
+    }
+}

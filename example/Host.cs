@@ -1,0 +1,67 @@
+// Plays Unity's part: points the engine stand-in at this machine (paths, HTTP proxy), registers a
+// builder for each scene the code loads, loads the first scene and runs frames in real time.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using UnityEngine;
+
+namespace ModularClient.Example
+{
+    public class HostSettings
+    {
+        public int MenuPort;
+        public int HttpPort;
+        public bool Offline;
+        /// <summary>The folder the program runs from: the account file and PlayerPrefs go here.</summary>
+        public string Home = Path.Combine(Path.GetTempPath(), "ModularClient");
+        /// <summary>The stand-in servers' data folder.</summary>
+        public string DataDir = Path.Combine(AppContext.BaseDirectory, "data");
+    }
+
+    public static class Host
+    {
+        public const float FrameSeconds = 1f / 60;
+
+        /// <summary>Sets up the engine for a new run and loads the login scene.</summary>
+        public static void Start(HostSettings settings)
+        {
+            Engine.Reset();
+            Application.dataPath = Path.Combine(settings.Home, "ModularClient_Data");
+            Application.persistentDataPath = Path.Combine(settings.Home, "persistent");
+            Application.streamingAssetsPath = Path.Combine(settings.DataDir, "files", "products");
+            Directory.CreateDirectory(Application.dataPath);
+            PlayerPrefs.Reload();
+            // NetworkAPI's base URL stays as written: its requests reach the stand-in through this proxy.
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + settings.HttpPort);
+
+            Engine.RegisterScene(LoginScene.Name, () => LoginScene.Build(settings));
+            Engine.LoadSceneNow(LoginScene.Name);
+        }
+
+        /// <summary>Runs frames for the given real time, or until Application.Quit.</summary>
+        public static void Run(float seconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            do
+            {
+                Engine.Step(FrameSeconds);
+                Thread.Sleep((int)(FrameSeconds * 1000));
+            } while (clock.Elapsed.TotalSeconds < seconds && !Engine.QuitRequested);
+        }
+
+        /// <summary>Runs frames until the condition holds; false if it didn't within the time.</summary>
+        public static bool RunUntil(Func<bool> condition, float maxSeconds = 10)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.Elapsed.TotalSeconds > maxSeconds || Engine.QuitRequested) return false;
+                Engine.Step(FrameSeconds);
+                Thread.Sleep((int)(FrameSeconds * 1000));
+            }
+            return true;
+        }
+    }
+}
