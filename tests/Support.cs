@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Text;
+using MNF.Message;
+using telnotia;
+using UnityEngine;
+
+namespace ModularClient.Tests
+{
+    // Shared set-up: a fresh engine, a private copy of the stand-in servers' data, console capture.
+    public static class Support
+    {
+        public static string DataCopy()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "mc-tests", Guid.NewGuid().ToString("N"));
+            Copy(Path.Combine(AppContext.BaseDirectory, "data"), Path.Combine(dir, "data"));
+            return dir;
+        }
+
+        static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (var f in Directory.GetFiles(from)) File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+            foreach (var d in Directory.GetDirectories(from)) Copy(d, Path.Combine(to, Path.GetFileName(d)));
+        }
+
+        /// <summary>A new engine; the network layer's static hooks forget earlier runs' subscribers.</summary>
+        public static void NewRun()
+        {
+            Engine.Reset();
+            MKWSession.ActionOnConnectSuccess = null;
+            MKWSession.ActionOnConnectFail = null;
+            MKWSession.ActionOnDisconnect = null;
+            MKWMessageDispatcher.ActionReceivePacket = null;
+            ProductList.ProductInfos.Clear();
+        }
+
+        /// <summary>Loads a scene made by the given builder, as the engine loads a scene.</summary>
+        public static void Scene(string name, Action build)
+        {
+            Engine.RegisterScene(name, build);
+            Engine.LoadSceneNow(name);
+        }
+
+        public sealed class Capture : IDisposable
+        {
+            readonly StringWriter writer = new StringWriter();
+            readonly TextWriter old = Console.Out;
+            public Capture() { Console.SetOut(TextWriter.Synchronized(writer)); }
+            public string Text => writer.ToString();
+            public void Dispose() => Console.SetOut(old);
+        }
+    }
+}
