@@ -41,7 +41,8 @@ namespace ModularClient.Example
 
         static bool Target(string name, TextWriter output, Action<GameObject> act)
         {
-            var go = GameObject.Find(name);
+            // By object name, else the control whose label shows that text.
+            var go = GameObject.Find(name) ?? UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.text == name)?.transform.parent?.gameObject;
             if (go == null) output.WriteLine("no active object named '" + name + "'");
             else act(go);
             Host.Run(0.1f);
@@ -90,6 +91,8 @@ namespace ModularClient.Example
                 output.WriteLine($"  {t.name}: " + (t.isOn ? "on" : "off"));
             foreach (var s in UnityEngine.Object.FindObjectsOfType<Slider>())
                 output.WriteLine($"  {s.name}: {s.value.ToString(CultureInfo.InvariantCulture)} / {s.maxValue.ToString(CultureInfo.InvariantCulture)}");
+            foreach (var i in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.sprite != null))
+                output.WriteLine($"  {i.name}: image {i.sprite.name} {i.sprite.rect.width}x{i.sprite.rect.height}");
             foreach (var text in GUI.drawn.Where(d => d.Length > 0)) output.WriteLine("  overlay: " + text);
             foreach (var a in UnityEngine.Object.FindObjectsOfType<AudioSource>())
                 output.WriteLine($"  sound: music {(a.isPlaying && a.clip != null ? a.clip.name : "-")}, effects [{string.Join(", ", a.oneShots.Select(o => o.clip.name))}]");

@@ -37,6 +37,7 @@ namespace ModularClient.Example
             HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + settings.HttpPort);
 
             Engine.RegisterScene(LoginScene.Name, () => LoginScene.Build(settings));
+            Engine.RegisterScene(LobbyScene.Name, () => LobbyScene.Build(settings));
             Engine.LoadSceneNow(LoginScene.Name);
         }
 

@@ -1,5 +1,6 @@
 // Helpers the scene builders use to create objects and wire them as a Unity scene would:
 // UI objects with RectTransforms, persistent listeners, event triggers and blank placeholder art.
+using telnotia;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -66,6 +67,26 @@ namespace ModularClient.Example
             var entry = new EventTrigger.Entry { eventID = type };
             entry.callback.AddPersistentListener(target, method);
             trigger.triggers.Add(entry);
+        }
+
+        /// <summary>A PointerEvent relay entry (onPointerEnter, onPointerClick, ...) calling target.method(EventHandler).</summary>
+        public static PointerEvent Relay(GameObject go, string pointerEvent, Object target, string method)
+        {
+            var relay = go.GetComponent<PointerEvent>() ?? go.AddComponent<PointerEvent>();
+            var field = typeof(PointerEvent).GetField(pointerEvent);
+            var ev = (telnotia.EventHandler.ParamEvent)field.GetValue(relay);
+            if (ev == null) field.SetValue(relay, ev = new telnotia.EventHandler.ParamEvent());
+            ev.AddPersistentListener(target, method);
+            return relay;
+        }
+
+        /// <summary>Hover feedback on a control: UIHoverEvent driven through the PointerEvent relay.</summary>
+        public static UIHoverEvent HoverFeedback(GameObject go)
+        {
+            var hover = go.AddComponent<UIHoverEvent>();
+            Relay(go, "onPointerEnter", hover, "OnHover");
+            Relay(go, "onPointerExit", hover, "OnExit");
+            return hover;
         }
 
         public static AudioClip Clip(string name, float length) => AudioClip.Create(name, length);

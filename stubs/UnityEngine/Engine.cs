@@ -122,6 +122,15 @@ namespace UnityEngine
 
         internal static void RequestScene(string name) => pendingScene = name;
 
+        /// <summary>Host: takes an object out of the scene to serve as a prefab for Instantiate.</summary>
+        public static GameObject MakePrefab(GameObject go)
+        {
+            go.prefab = true;
+            objects.Remove(go);
+            foreach (var child in go.transform.children) MakePrefab(child.gameObject);
+            return go;
+        }
+
         /// <summary>Runs one frame of the given length in seconds.</summary>
         public static void Step(float frameSeconds)
         {
@@ -350,6 +359,7 @@ namespace UnityEngine
                 {
                     object v = f.GetValue(copy);
                     if (v is Object ov && map.TryGetValue(ov, out var nv)) f.SetValue(copy, nv);
+                    else if (v is Events.UnityEventBase ev) f.SetValue(copy, ev.CloneFor(o => o != null && map.TryGetValue(o, out var m) ? m : o));
                     else if (v is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
                     {
                         var na = (Array)arr.Clone();

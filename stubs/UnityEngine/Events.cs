@@ -15,7 +15,17 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        readonly List<(Object target, string method, object[] args)> persistent = new List<(Object, string, object[])>();
+        List<(Object target, string method, object[] args)> persistent = new List<(Object, string, object[])>();
+        protected List<Delegate> calls = new List<Delegate>();
+
+        /// <summary>A copy for an instantiated object: persistent targets mapped to the clones, no runtime listeners.</summary>
+        internal UnityEventBase CloneFor(Func<Object, Object> map)
+        {
+            var copy = (UnityEventBase)MemberwiseClone();
+            copy.persistent = persistent.Select(p => (map(p.target), p.method, p.args)).ToList();
+            copy.calls = new List<Delegate>();
+            return copy;
+        }
 
         /// <summary>Host: a listener as the scene's inspector stores it; args are its constant arguments, if any.</summary>
         public void AddPersistentListener(Object target, string methodName, params object[] args) => persistent.Add((target, methodName, args));
@@ -60,39 +70,36 @@ namespace UnityEngine.Events
 
     public class UnityEvent : UnityEventBase
     {
-        readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void Invoke()
         {
             InvokePersistent(new object[0], Type.EmptyTypes);
-            foreach (var c in calls.ToArray()) c();
+            foreach (UnityAction c in calls.ToArray()) c();
         }
         protected override MethodInfo FindMethod_Impl(string name, object targetObj) => GetValidMethodInfo(targetObj, name, Type.EmptyTypes);
     }
 
     public abstract class UnityEvent<T0> : UnityEventBase
     {
-        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 }, new[] { typeof(T0) });
-            foreach (var c in calls.ToArray()) c(arg0);
+            foreach (UnityAction<T0> c in calls.ToArray()) c(arg0);
         }
         protected override MethodInfo FindMethod_Impl(string name, object targetObj) => GetValidMethodInfo(targetObj, name, new[] { typeof(T0) });
     }
 
     public abstract class UnityEvent<T0, T1> : UnityEventBase
     {
-        readonly List<UnityAction<T0, T1>> calls = new List<UnityAction<T0, T1>>();
         public void AddListener(UnityAction<T0, T1> call) => calls.Add(call);
         public void Invoke(T0 arg0, T1 arg1)
         {
             InvokePersistent(new object[] { arg0, arg1 }, new[] { typeof(T0), typeof(T1) });
-            foreach (var c in calls.ToArray()) c(arg0, arg1);
+            foreach (UnityAction<T0, T1> c in calls.ToArray()) c(arg0, arg1);
         }
         protected override MethodInfo FindMethod_Impl(string name, object targetObj) => GetValidMethodInfo(targetObj, name, new[] { typeof(T0), typeof(T1) });
     }

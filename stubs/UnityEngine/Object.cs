@@ -93,7 +93,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool active = true, keep;
+        internal bool active = true, keep, prefab;
         Transform tr;
 
         public GameObject(string name) : this(name, false) { }
@@ -110,7 +110,7 @@ namespace UnityEngine
         public Transform transform => tr;
         public GameObject gameObject => this;
         public bool activeSelf => active;
-        public bool activeInHierarchy => active && !destroyed && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => active && !destroyed && !prefab && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
 
