@@ -33,6 +33,10 @@ namespace ModularClient.Tests
             MKWSession.ActionOnDisconnect = null;
             MKWMessageDispatcher.ActionReceivePacket = null;
             ProductList.ProductInfos.Clear();
+            ProductList.UseStreamingAssets = false;
+            ProductElement.selectedElement = null;
+            AccountRecord.userId = AccountRecord.password = string.Empty;
+            AccountRecord.rememberAccountCheck = AccountRecord.useVRDeviceCheck = false;
         }
 
         /// <summary>Loads a scene made by the given builder, as the engine loads a scene.</summary>

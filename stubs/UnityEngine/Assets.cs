@@ -158,7 +158,7 @@ namespace UnityEngine
         public void Play() { if (clip == null) return; playing = true; played = 0; }
         public void Pause() => playing = false;
         public void UnPause() => playing = clip != null;
-        public void Stop() { playing = false; played = 0; oneShots.Clear(); }
+        public void Stop() { playing = false; played = 0; }
         public void PlayOneShot(AudioClip clip) { if (clip != null) oneShots.Add((clip, clip.length)); }
 
         internal void Tick(float dt)
