@@ -38,6 +38,8 @@ namespace ModularClient.Example
 
             Engine.RegisterScene(LoginScene.Name, () => LoginScene.Build(settings));
             Engine.RegisterScene(LobbyScene.Name, () => LobbyScene.Build(settings));
+            Engine.RegisterScene(DownloadScene.Name, () => DownloadScene.Build(settings));
+            Engine.RegisterScene(ProductScene.Pump, () => ProductScene.Build(settings));
             Engine.LoadSceneNow(LoginScene.Name);
         }
 
