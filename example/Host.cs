@@ -34,7 +34,7 @@ namespace ModularClient.Example
             Directory.CreateDirectory(Application.dataPath);
             PlayerPrefs.Reload();
             // NetworkAPI's base URL stays as written: its requests reach the stand-in through this proxy.
-            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + settings.HttpPort);
+            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + settings.HttpPort) { BypassProxyOnLocal = true, BypassList = new[] { @"127\.0\.0\.1", "localhost" } };
 
             Engine.RegisterScene(LoginScene.Name, () => LoginScene.Build(settings));
             Engine.RegisterScene(LobbyScene.Name, () => LobbyScene.Build(settings));

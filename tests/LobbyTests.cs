@@ -61,11 +61,10 @@ namespace ModularClient.Tests
         {
             LogIn();
             ClientRun.Click("Gearbox");
-            using var log = new Support.Capture();
             ClientRun.Click("StartButton");
             Assert.EndsWith("/files/products/Gearbox", DataParams.bundlesUrl);
-            Assert.False(ClientRun.Audio.isPlaying && ClientRun.Audio.oneShots.Count == 0);
-            Assert.Contains("ModularClientAssetDownload", Engine.ActiveScene == "ModularClientAssetDownload" ? Engine.ActiveScene : log.Text);
+            Assert.False(SoundManager.Instance.IsBackgroundPlaying() && ClientRun.Audio.oneShots.Count == 0);
+            Assert.Equal(DownloadScene.Name, Engine.ActiveScene);
         }
 
         [Fact]
