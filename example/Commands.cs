@@ -12,7 +12,7 @@ namespace ModularClient.Example
     public static class Commands
     {
         public const string Help =
-            "commands: click <object> | hover <object> | type <object> <text> | key <KeyCode>[+<KeyCode>...] | wait <seconds> | show | quit";
+            "commands: click <object> | hover <object> | type <object> <text> | drag <slider> <value> | key <KeyCode>[+<KeyCode>...] | wait <seconds> | show | quit";
 
         /// <summary>Carries out one command line; false when the user quits.</summary>
         public static bool Execute(string line, TextWriter output)
@@ -31,6 +31,8 @@ namespace ModularClient.Example
                         field.Select();
                         field.text = words.Length > 2 ? words[2] : "";
                     });
+                case "drag":
+                    return Target(arg, output, go => Drag(go, float.Parse(words.Length > 2 ? words[2] : "0", CultureInfo.InvariantCulture)));
                 case "key": Key(arg.Split('+').Select(k => Enum.Parse<KeyCode>(k, true)).ToArray()); return true;
                 case "wait": Host.Run(float.Parse(arg, CultureInfo.InvariantCulture)); return true;
                 case "show": Show(output); return true;
@@ -60,6 +62,25 @@ namespace ModularClient.Example
             ExecuteEvents.Execute(go, e, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(go, e, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(go, e, ExecuteEvents.pointerClickHandler);
+            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerExitHandler);
+        }
+
+        /// <summary>Moves a slider to the value through pointer down, begin drag, drag, end drag and up.</summary>
+        public static void Drag(GameObject go, float value)
+        {
+            var e = Pointer(go);
+            e.pointerDrag = go;
+            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerEnterHandler);
+            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerDownHandler);
+            Engine.Step(Host.FrameSeconds);
+            e.dragging = true;
+            ExecuteEvents.Execute(go, e, ExecuteEvents.beginDragHandler);
+            go.GetComponent<Slider>().value = value;
+            ExecuteEvents.Execute(go, e, ExecuteEvents.dragHandler);
+            Engine.Step(Host.FrameSeconds);
+            ExecuteEvents.Execute(go, e, ExecuteEvents.endDragHandler);
+            e.dragging = false;
+            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(go, e, ExecuteEvents.pointerExitHandler);
         }
 

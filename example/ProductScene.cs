@@ -24,8 +24,7 @@ namespace ModularClient.Example
         const string Language =
             "ID_DISASSEMBLE,Disassembly\nID_ASSEMBLE,Assembly\nID_CONFIRM_EXIT_PROGRAM,Do you want to exit the program?\n" +
             "ID_COVER,Pump cover\nID_IMPELLER,Impeller\nID_SHAFT,Drive shaft\n" +
-            "ID_UNSCREW,Unscrew the cover bolts\nID_LIFT,Lift it off\nID_PULL,Pull it out\nID_CHECK,Check the seal\n" +
-            "ID_INSERT,Insert it\nID_FASTEN,Fasten the bolts\n";
+            "ID_LIFT,Lift it off\nID_FASTEN,Fasten the bolts\n";
 
         public class Unit
         {
@@ -145,7 +144,7 @@ namespace ModularClient.Example
                 var name = graph.Add<UnitNameUpdate>(unit);
                 name.unitName = u.key;
                 var action = graph.Add<ActionStart>(name);
-                action.actionName = reverse ? "ID_INSERT" : "ID_UNSCREW";
+                action.actionName = reverse ? "Insert it" : "Unscrew the bolts";
                 var camera = graph.Add<CameraDirecting>(action);
                 camera.jsonAsset = viewpoints;
                 camera.orbital = views[i % views.Length];
@@ -183,7 +182,7 @@ namespace ModularClient.Example
                 var detail = graph.Add<DetailPopupUpdate>(anim);
                 detail.sprites = u.details;
                 var next = graph.Add<ActionNameUpdate>(detail);
-                next.actionName = reverse ? "ID_FASTEN" : "ID_PULL";
+                next.actionName = reverse ? "Press it home" : "Pull it out";
                 var wait = graph.Add<TimeDelay>(next);
                 wait.delay = 500;
                 last = wait;
@@ -289,6 +288,13 @@ namespace ModularClient.Example
             fullList.verticalLayoutGroup = Ui("Content", fullScroll.transform).AddComponent<VerticalLayoutGroup>();
             fullList.rcScroll.content = (RectTransform)fullList.verticalLayoutGroup.transform;
             Relay(fullScroll, "onPointerDown", ui, "OnPointerDownScrollRect");
+            var scrollDrag = fullScroll.AddComponent<DragEvent>();
+            foreach (var (field, handler) in new[] { ("onBeginDrag", "OnBeginDragScrollRect"), ("onEndDrag", "OnEndDragScrollRect") })
+            {
+                var ev = new telnotia.EventHandler.ParamEvent();
+                ev.AddPersistentListener(ui, handler);
+                typeof(DragEvent).GetField(field).SetValue(scrollDrag, ev);
+            }
             var entry = Ui("FullListElement");
             var element = entry.AddComponent<FullListElement>();
             element.image = entry.AddComponent<Image>();
@@ -308,6 +314,8 @@ namespace ModularClient.Example
             detail.content = Ui("Content", detailScroll.transform);
             detail.scrollRect.content = (RectTransform)detail.content.transform;
             detail.scrollbar = Ui("DetailScrollbar", detailCanvas.transform).AddComponent<Scrollbar>();
+            detail.scrollbar.value = 1; // at the top
+            detail.scrollbar.direction = Scrollbar.Direction.BottomToTop;
             detail.detailContinued = Ui("DetailContinued", detailCanvas.transform).AddComponent<Image>();
             Button("DetailCloseButton", detailCanvas.transform, ui, "OnClickDetail");
             var slot = Ui("DetailSlot");

@@ -1,7 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text;
-using MNF.Message;
 using telnotia;
 using UnityEngine;
 
@@ -24,14 +25,13 @@ namespace ModularClient.Tests
             foreach (var d in Directory.GetDirectories(from)) Copy(d, Path.Combine(to, Path.GetFileName(d)));
         }
 
-        /// <summary>A new engine; the network layer's static hooks forget earlier runs' subscribers.</summary>
+        /// <summary>A new engine, and the project's static callbacks forget earlier runs' subscribers, as in a new process.</summary>
         public static void NewRun()
         {
             Engine.Reset();
-            MKWSession.ActionOnConnectSuccess = null;
-            MKWSession.ActionOnConnectFail = null;
-            MKWSession.ActionOnDisconnect = null;
-            MKWMessageDispatcher.ActionReceivePacket = null;
+            foreach (var type in typeof(TCPAPI).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+                foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral && !f.IsInitOnly) f.SetValue(null, null);
             ProductList.ProductInfos.Clear();
             ProductList.UseStreamingAssets = false;
             ProductElement.selectedElement = null;

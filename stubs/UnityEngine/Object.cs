@@ -59,7 +59,7 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public T GetComponentInChildren<T>() => go.GetComponentsInChildren<T>().FirstOrDefault();
+        public T GetComponentInChildren<T>() => go.GetComponentsInChildren<T>().FirstOrDefault(c => ((Component)(object)c).gameObject.activeInHierarchy);
         public T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parent)
@@ -146,6 +146,7 @@ namespace UnityEngine
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault(c => !(c as Object).destroyed);
         public T[] GetComponents<T>() => components.OfType<T>().Where(c => !(c as Object).destroyed).ToArray();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        /// <summary>As Unity: this object is always searched; inactive children are skipped unless includeInactive.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
@@ -154,9 +155,9 @@ namespace UnityEngine
         }
         static void Collect<T>(GameObject g, List<T> list, bool inactive)
         {
-            if (!inactive && !g.activeInHierarchy) return;
             list.AddRange(g.GetComponents<T>());
-            foreach (var child in g.transform.children.ToArray()) Collect(child.gameObject, list, inactive);
+            foreach (var child in g.transform.children.ToArray())
+                if (inactive || child.gameObject.active) Collect(child.gameObject, list, inactive);
         }
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
