@@ -59,7 +59,7 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public T GetComponentInChildren<T>() => go.GetComponentsInChildren<T>().FirstOrDefault(c => ((Component)(object)c).gameObject.activeInHierarchy);
+        public T GetComponentInChildren<T>() => go.GetComponentsInChildren<T>().FirstOrDefault();
         public T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parent)
