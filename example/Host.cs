@@ -40,6 +40,7 @@ namespace ModularClient.Example
             Engine.RegisterScene(LobbyScene.Name, () => LobbyScene.Build(settings));
             Engine.RegisterScene(DownloadScene.Name, () => DownloadScene.Build(settings));
             Engine.RegisterScene(ProductScene.Pump, () => ProductScene.Build(settings));
+            Engine.RegisterScene(GearboxScene.Name, () => GearboxScene.Build(settings));
             Engine.LoadSceneNow(LoginScene.Name);
         }
 

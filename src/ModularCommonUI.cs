@@ -684,12 +684,12 @@ namespace telnotia
             {
                 if ((node as FlowStart).assemblyType == UICommandState.ProcessState.Disassemble)
                 {
-                    assemSliderUnits.Clear();
+                    disassemSliderUnits.Clear();
                     dataHolder.FindUnitNodes(node, ref disassemSliderUnits);
                 }
                 else
                 {
-                    disassemSliderUnits.Clear();
+                    assemSliderUnits.Clear();
                     dataHolder.FindUnitNodes(node, ref assemSliderUnits);
                 }
             }

@@ -1,0 +1,123 @@
+// Builder of the second sample product's scene, under the older HUD (ModularCommonUI): titles,
+// play / option buttons, progress bar, options panel with its five toggles, unit slots and the
+// detail popup, both flows with the UISettings, ActionEnd and DetailPopupRemove nodes.
+using System.Collections.Generic;
+using System.Linq;
+using telnotia;
+using UnityEngine;
+using UnityEngine.UI;
+using static ModularClient.Example.SceneKit;
+
+namespace ModularClient.Example
+{
+    public static class GearboxScene
+    {
+        public const string Name = "GearboxProduct";
+
+        public static void Build(HostSettings settings)
+        {
+            var bucket = new GameObject("SoundBucket").AddComponent<SoundBucket>();
+            bucket.backgrounds.Add(Clip("bgm", 60f));
+            bucket.sounds.Add(Clip("click", 0.3f));
+
+            var viewpoints = new TextAsset(ProductScene.Viewpoints) { name = "GearboxViewpoints" };
+            var cameraSetting = ProductScene.Cameras(viewpoints);
+            var units = ProductScene.Model("GearboxModel", ("Housing", "Housing", 1), ("Gears", "Gear set", 2), ("Output", "Output shaft", 0));
+
+            var holder = new GameObject("DataHolder").AddComponent<DataHolder>();
+            var graph = new FlowGraph(holder);
+            Flow(graph, "Disassemble", UICommandState.ProcessState.Disassemble, units);
+            Flow(graph, "Assemble", UICommandState.ProcessState.Assemble, units.AsEnumerable().Reverse().ToList());
+
+            var hud = Hud(units);
+            cameraSetting.transform.GetChild(1).GetComponent<IntroCamera>().onInterrupted.AddPersistentListener(hud.GetComponent<ModularCommonUI>(), "OnInterrupted");
+            var vr = new GameObject("VRManager").AddComponent<VRManager>();
+            vr.cameraCommon = cameraSetting.GetComponent<CameraCommon>();
+            vr.canvasList = new List<Canvas> { hud.GetComponent<Canvas>() };
+            vr.cursorList = new GameObject[0];
+        }
+
+        static void Flow(FlowGraph graph, string name, UICommandState.ProcessState type, List<ProductScene.Unit> units)
+        {
+            var start = graph.Add<FlowStart>();
+            start.flowName = name;
+            start.assemblyType = type;
+            start.assembleName = name;
+            start.active = true;
+            Node last = start;
+            if (type == UICommandState.ProcessState.Assemble)
+            {
+                var settings = graph.Add<UISettings>(last);
+                settings.optionUnits = units.Select(u => new ModularCommonUI.SlotItem { desc = u.key, sprite = Sprite(u.name + "Icon", 32, 32) }).ToArray();
+                last = settings;
+            }
+            foreach (var u in units)
+            {
+                var unit = graph.Add<UnitStart>(last);
+                unit.unitName = u.key;
+                unit.unitObject = u.obj;
+                unit.detailSprites = u.details;
+                var action = graph.Add<ActionStart>(unit);
+                action.actionName = type == UICommandState.ProcessState.Assemble ? "Fit " + u.key : "Remove " + u.key;
+                var wait = graph.Add<TimeDelay>(action);
+                wait.delay = 300;
+                var end = graph.Add<ActionEnd>(wait);
+                last = graph.Add<DetailPopupRemove>(end);
+            }
+            graph.Add<FlowEnd>(last);
+        }
+
+        static GameObject Hud(List<ProductScene.Unit> units)
+        {
+            var canvas = Ui("HudCanvas");
+            canvas.AddComponent<Canvas>();
+            var hud = canvas.AddComponent<ModularCommonUI>();
+
+            var main = Ui("DefaultUI", canvas.transform);
+            hud.titleObject = Ui("Titles", main.transform);
+            hud.assembleLabel = Label("AssembleLabel", hud.titleObject.transform);
+            hud.partLabel = Label("PartLabel", hud.titleObject.transform);
+            hud.actionLabel = Label("ActionLabel", hud.titleObject.transform);
+            hud.progressbar = Ui("Progressbar", main.transform).AddComponent<Slider>();
+            hud.pauseButton = Button("PlayButton", main.transform, hud, "OnClickPlayButton");
+            hud.playButtonText = Label("Label", hud.pauseButton.transform, "Play");
+            hud.optionButton = Button("OptionButton", main.transform, hud, "OnOptionClicked");
+            foreach (var flow in new[] { "Disassemble", "Assemble" })
+                Button("Start" + flow + "Button", main.transform).onClick.AddPersistentListener(hud, "StartFlow", flow);
+            Label("Label", hud.optionButton.transform, "Options");
+
+            var option = Ui("OptionPanel", canvas.transform);
+            var assemble = Button("AssembleToggle", option.transform, hud, "OnClickAssembleToggle");
+            hud.assembleToggle = Label("Label", assemble.transform, "Disassemble");
+            hud.optToggles = new[] { "ShowPartnameToggle", "RepeatSectionToggle", "ShowHelpToggle", "SoundOnToggle", "ShowDetailPopupToggle" }
+                .Select(n => Toggle(n, option.transform)).ToArray();
+            Button("CloseOptionButton", option.transform, hud, "OnOptionClosed");
+            hud.listContents = Ui("UnitList", option.transform);
+            hud.listContents.AddComponent<VerticalLayoutGroup>();
+            var slot = Ui("UnitSlot");
+            slot.AddComponent<Image>();
+            var handler = slot.AddComponent<SlotItemHandler>();
+            handler.image = Ui("Icon", slot.transform).AddComponent<Image>();
+            handler.description = Label("Name", slot.transform);
+            hud.slotPrefab = Engine.MakePrefab(slot);
+            hud.slotNormal = Color.white;
+            hud.slotSelected = new Color(0.18f, 0.73f, 0.98f, 1f);
+            hud.slotPassed = Color.gray;
+            hud.disassemUnitSlotItems = units.Select(u => new ModularCommonUI.SlotItem { desc = u.key, sprite = Sprite(u.name + "Icon", 32, 32) }).ToList();
+
+            var detail = Ui("DetailPanel", canvas.transform);
+            hud.detailContent = Ui("DetailContent", detail.transform);
+            hud.detailContent.AddComponent<VerticalLayoutGroup>();
+            Button("CloseDetailButton", detail.transform, hud, "OnDetailPopupClosed");
+            var image = Ui("DetailSlot");
+            ((RectTransform)image.transform).sizeDelta = new Vector2(300, 0);
+            image.AddComponent<Image>();
+            image.AddComponent<ImageSlotHandler>();
+            image.AddComponent<LayoutElement>();
+            hud.detailSlotPrefab = Engine.MakePrefab(image);
+
+            hud.commonUI = new[] { main, option, detail };
+            return canvas;
+        }
+    }
+}
