@@ -12,7 +12,7 @@ namespace ModularClient.Example
     public static class Commands
     {
         public const string Help =
-            "commands: click <object> | hover <object> | type <object> <text> | drag <slider> <value> | key <KeyCode>[+<KeyCode>...] | wait <seconds> | show | quit";
+            "commands: click <object> | hover <object> | type <object> <text> | drag <slider> <value> | mouse <0|1|2> down|up | move <x> <y> | scroll <amount> | touch <finger> <x> <y> down|move|up | hold <KeyCode> | release <KeyCode> | camera | key <KeyCode>[+<KeyCode>...] | wait <seconds> | show | quit";
 
         /// <summary>Carries out one command line; false when the user quits.</summary>
         public static bool Execute(string line, TextWriter output)
@@ -33,6 +33,33 @@ namespace ModularClient.Example
                     });
                 case "drag":
                     return Target(arg, output, go => Drag(go, float.Parse(words.Length > 2 ? words[2] : "0", CultureInfo.InvariantCulture)));
+                case "mouse": // mouse <0|1|2> down|up
+                    Input.SetKey(KeyCode.Mouse0 + int.Parse(arg), words.Length > 2 && words[2] == "down");
+                    Host.Run(0.05f);
+                    return true;
+                case "move": // move <x> <y>: the pointer moves there over a few frames
+                    Move(Num(arg), Num(words.Length > 2 ? words[2] : "0"));
+                    return true;
+                case "scroll":
+                    Input.SetAxis("Mouse ScrollWheel", Num(arg));
+                    Host.Run(0.05f);
+                    return true;
+                case "touch": // touch <finger> <x> <y> down|move|up
+                    {
+                        string[] t = (arg + " " + (words.Length > 2 ? words[2] : "")).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                        var phase = t[3] == "down" ? TouchPhase.Began : t[3] == "up" ? TouchPhase.Ended : TouchPhase.Moved;
+                        Input.SetTouch(int.Parse(t[0]), new Vector2(Num(t[1]), Num(t[2])), phase);
+                        Host.Run(0.05f);
+                        return true;
+                    }
+                case "hold": Input.SetKey(Enum.Parse<KeyCode>(arg, true), true); return true;
+                case "release": Input.SetKey(Enum.Parse<KeyCode>(arg, true), false); Host.Run(0.05f); return true;
+                case "camera":
+                    {
+                        var cam = Camera.main.transform;
+                        output.WriteLine($"  camera at {cam.position}, looking {cam.forward}");
+                        return true;
+                    }
                 case "key": Key(arg.Split('+').Select(k => Enum.Parse<KeyCode>(k, true)).ToArray()); return true;
                 case "wait": Host.Run(float.Parse(arg, CultureInfo.InvariantCulture)); return true;
                 case "show": Show(output); return true;
@@ -63,6 +90,19 @@ namespace ModularClient.Example
             ExecuteEvents.Execute(go, e, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(go, e, ExecuteEvents.pointerClickHandler);
             ExecuteEvents.Execute(go, e, ExecuteEvents.pointerExitHandler);
+        }
+
+        static float Num(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+        /// <summary>Moves the mouse pointer to (x, y) in five steps, one frame each.</summary>
+        public static void Move(float x, float y)
+        {
+            Vector3 from = Input.mousePosition, to = new Vector3(x, y, 0);
+            for (int i = 1; i <= 5; i++)
+            {
+                Input.MoveMouse(Vector3.Lerp(from, to, i / 5f));
+                Engine.Step(Host.FrameSeconds);
+            }
         }
 
         /// <summary>Moves a slider to the value through pointer down, begin drag, drag, end drag and up.</summary>

@@ -56,6 +56,13 @@ namespace ModularClient.Example
             Flow(graph, "Disassemble", UICommandState.ProcessState.Disassemble, units, viewpoints);
             Flow(graph, "Assemble", UICommandState.ProcessState.Assemble, units.AsEnumerable().Reverse().ToList(), viewpoints);
 
+            var environment = new GameObject("EnvironmentSetting").AddComponent<EnvironmentSetting>();
+            environment.floor = new GameObject("Floor");
+            environment.skybox = new GameObject("Skybox");
+            environment.sunLight = new GameObject("SunLight");
+            environment.backLight = new GameObject("BackLight");
+            environment.useBackLight = false;
+
             var ui = GenericUI(cameraSetting);
             var vr = new GameObject("VRManager").AddComponent<VRManager>();
             vr.cameraCommon = cameraSetting.GetComponent<CameraCommon>();

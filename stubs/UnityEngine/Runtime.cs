@@ -61,15 +61,17 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        /// <summary>Real time, running within a frame too.</summary>
+        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
         public static int frameCount { get; private set; }
         public static float timeScale { get => scale; set => scale = value < 0 ? 0 : value; }
         internal static void Advance(float dt)
         {
             unscaledDeltaTime = dt; deltaTime = dt * scale;
-            time += deltaTime; realtimeSinceStartup += dt; frameCount++;
+            time += deltaTime; frameCount++;
         }
-        internal static void ResetClock() { scale = 1; time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0; frameCount = 0; }
+        internal static void ResetClock() { scale = 1; time = deltaTime = unscaledDeltaTime = 0; frameCount = 0; clock.Restart(); }
     }
 
     public class Input
@@ -85,6 +87,13 @@ namespace UnityEngine
             if (!pressed && held.Remove(key)) up.Add(key);
         }
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
+        /// <summary>Host: a finger's state this frame (Began, Moved, Ended).</summary>
+        public static void SetTouch(int fingerId, Vector2 position, TouchPhase phase)
+        {
+            touchList.RemoveAll(t => t.fingerId == fingerId);
+            touchList.Add(new Touch { fingerId = fingerId, position = position, phase = phase });
+            touchList.Sort((a, b) => a.fingerId.CompareTo(b.fingerId));
+        }
         public static void MoveMouse(Vector3 position)
         {
             axes["Mouse X"] = (position.x - mouse.x) * 0.1f;
