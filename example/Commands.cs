@@ -12,7 +12,7 @@ namespace ModularClient.Example
     public static class Commands
     {
         public const string Help =
-            "commands: click <object> | hover <object> | type <object> <text> | drag <slider> <value> | mouse <0|1|2> down|up | move <x> <y> | scroll <amount> | touch <finger> <x> <y> down|move|up | hold <KeyCode> | release <KeyCode> | camera | key <KeyCode>[+<KeyCode>...] | wait <seconds> | show | quit";
+            "commands: click <object> | hover <object> | type <object> <text> | drag <slider> <value> | mouse <0|1|2> down|up | move <x> <y> | scroll <amount> | touch <finger> <x> <y> down|move|up | hold <KeyCode> | release <KeyCode> | camera | vr <hand> trigger|grip|menu|padtouch down|up | vr <hand> pad <x> <y> | aim <hand> <object> | key <KeyCode>[+<KeyCode>...] | wait <seconds> | show | quit";
 
         /// <summary>Carries out one command line; false when the user quits.</summary>
         public static bool Execute(string line, TextWriter output)
@@ -58,6 +58,30 @@ namespace ModularClient.Example
                     {
                         var cam = Camera.main.transform;
                         output.WriteLine($"  camera at {cam.position}, looking {cam.forward}");
+                        return true;
+                    }
+                case "vr": // vr <left|right> trigger|grip|menu|padtouch down|up, or vr <hand> pad <x> <y>
+                    {
+                        string[] t = (arg + " " + (words.Length > 2 ? words[2] : "")).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                        var hand = t[0] == "left" ? Valve.VR.SteamVR_Input_Sources.LeftHand : Valve.VR.SteamVR_Input_Sources.RightHand;
+                        if (t[1] == "pad")
+                            Valve.VR.SteamVR_Input.GetVector2Action("default", "PadPosition").SetAxis(hand, new Vector2(Num(t[2]), Num(t[3])));
+                        else
+                        {
+                            string action = t[1] == "padtouch" ? "PadTouch" : char.ToUpper(t[1][0]) + t[1].Substring(1);
+                            Valve.VR.SteamVR_Input.GetBooleanAction("default", action).SetState(hand, t[2] == "down");
+                        }
+                        Host.Run(0.05f);
+                        return true;
+                    }
+                case "aim": // aim <left|right> <object>: points that controller at the object
+                    {
+                        string[] t = (arg + " " + (words.Length > 2 ? words[2] : "")).Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+                        var controller = GameObject.Find("Controller (" + t[0] + ")");
+                        var target = t.Length > 1 ? GameObject.Find(t[1]) : null;
+                        if (controller == null || target == null) output.WriteLine("no controller or target to aim at");
+                        else controller.transform.LookAt(target.transform.position);
+                        Host.Run(0.05f);
                         return true;
                     }
                 case "key": Key(arg.Split('+').Select(k => Enum.Parse<KeyCode>(k, true)).ToArray()); return true;

@@ -31,10 +31,7 @@ namespace ModularClient.Example
 
             var hud = Hud(units);
             cameraSetting.transform.GetChild(1).GetComponent<IntroCamera>().onInterrupted.AddPersistentListener(hud.GetComponent<ModularCommonUI>(), "OnInterrupted");
-            var vr = new GameObject("VRManager").AddComponent<VRManager>();
-            vr.cameraCommon = cameraSetting.GetComponent<CameraCommon>();
-            vr.canvasList = new List<Canvas> { hud.GetComponent<Canvas>() };
-            vr.cursorList = new GameObject[0];
+            ProductScene.VrRig(cameraSetting, new List<Canvas> { hud.GetComponent<Canvas>() });
         }
 
         static void Flow(FlowGraph graph, string name, UICommandState.ProcessState type, List<ProductScene.Unit> units)

@@ -14,6 +14,8 @@ namespace ModularClient.Example
         public int MenuPort;
         public int HttpPort;
         public bool Offline;
+        /// <summary>The headset model the VR runtime reports ("" when none is connected).</summary>
+        public string VrModel = "";
         /// <summary>The folder the program runs from: the account file and PlayerPrefs go here.</summary>
         public string Home = Path.Combine(Path.GetTempPath(), "ModularClient");
         /// <summary>The stand-in servers' data folder.</summary>
@@ -33,6 +35,8 @@ namespace ModularClient.Example
             Application.streamingAssetsPath = Path.Combine(settings.DataDir, "files", "products");
             Directory.CreateDirectory(Application.dataPath);
             PlayerPrefs.Reload();
+            UnityEngine.XR.XRDevice.model = settings.VrModel;
+            UnityEngine.XR.XRSettings.enabled = settings.VrModel != ""; // the VR runtime starts when a headset is there
             // NetworkAPI's base URL stays as written: its requests reach the stand-in through this proxy.
             HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + settings.HttpPort) { BypassProxyOnLocal = true, BypassList = new[] { @"127\.0\.0\.1", "localhost" } };
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using telnotia;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static ModularClient.Example.SceneKit;
 
@@ -64,10 +65,68 @@ namespace ModularClient.Example
             environment.useBackLight = false;
 
             var ui = GenericUI(cameraSetting);
+            VrRig(cameraSetting, new List<Canvas> { ui.GetComponent<Canvas>() });
+        }
+
+        public const string CanvasLayout =
+            "{\"localPosition\":[{\"x\":0,\"y\":0,\"z\":2}],\"localRotation\":[{\"x\":0,\"y\":0,\"z\":0,\"w\":1}],\"localScale\":[{\"x\":0.002,\"y\":0.002,\"z\":0.002}]}";
+
+        /// <summary>The VR rig (used when "use VR" is on and a known headset is present) and VRManager choosing it:
+        /// [SteamVR], [CameraRig] with the UI camera and two laser controllers with their cursors and
+        /// render models, the event system with the VR input module, and the canvas layout JSON.</summary>
+        public static VRManager VrRig(GameObject cameraSetting, List<Canvas> canvases)
+        {
+            var events = new GameObject("EventSystem");
+            events.AddComponent<EventSystem>();
+            events.AddComponent<VRInputModule>();
+            new GameObject("[SteamVR]");
+            var rig = new GameObject("[CameraRig]");
+            var uiCamera = Obj("UICamera", rig.transform).AddComponent<Camera>();
+            uiCamera.gameObject.AddComponent<VRCameraTracked>().CamTracked = false;
+            var hand = Obj("Hands", rig.transform);
+            var trigger = Valve.VR.SteamVR_Input.GetBooleanAction("default", "Trigger");
+            var cursors = new List<GameObject>();
+            foreach (var (side, source, x) in new[] { ("left", Valve.VR.SteamVR_Input_Sources.LeftHand, -0.2f), ("right", Valve.VR.SteamVR_Input_Sources.RightHand, 0.2f) })
+            {
+                var controller = Obj("Controller (" + side + ")", hand.transform);
+                controller.transform.localPosition = new Vector3(x, -0.3f, 0.3f);
+                controller.AddComponent<Valve.VR.SteamVR_Behaviour_Pose>().inputSource = source;
+                var cursor = Ui("Cursor (" + side + ")");
+                cursor.AddComponent<Image>().color = Color.red;
+                cursor.AddComponent<VRCursorState>();
+                cursors.Add(cursor);
+                var laser = controller.AddComponent<VRLaserPointer>();
+                laser.uiCamera = uiCamera;
+                laser.UILayer = 1 << 5;
+                laser.interactWithUI = trigger;
+                laser.laserInfo = new VRLaserPointer.LaserInfo { cursor = cursor, laserMaterial = new Material { name = "Laser" } };
+                controller.AddComponent<VRHand>();
+                var model = Obj("Model", controller.transform);
+                model.AddComponent<Valve.VR.SteamVR_RenderModel>();
+                model.AddComponent<MeshRenderer>();
+                Obj("Body", model.transform).AddComponent<MeshRenderer>();
+                model.AddComponent<VRSortingLayer>().sortingLayerName = "Controller";
+            }
+
             var vr = new GameObject("VRManager").AddComponent<VRManager>();
             vr.cameraCommon = cameraSetting.GetComponent<CameraCommon>();
-            vr.canvasList = new List<Canvas> { ui.GetComponent<Canvas>() };
-            vr.cursorList = new GameObject[0];
+            vr.cameraRig = rig;
+            vr.Hand = hand;
+            vr.uiCamera = uiCamera;
+            vr.canvasList = canvases;
+            vr.cursorList = cursors.ToArray();
+            vr.vrInput = vr.gameObject.AddComponent<VRInput>();
+            vr.jsonAsset = new TextAsset(CanvasLayout) { name = "VRDataConfig" };
+            return vr;
+        }
+
+        /// <summary>A collider on the UI layer, sized as the element, for the laser to hit.</summary>
+        static void Collide(GameObject go, float x, float y)
+        {
+            go.layer = 5;
+            ((RectTransform)go.transform).anchoredPosition = new Vector2(x, y);
+            var size = ((RectTransform)go.transform).sizeDelta;
+            go.AddComponent<BoxCollider>().size = new Vector3(size.x, size.y, 1);
         }
 
         /// <summary>The main camera and the CameraSetting object with its camera controllers and viewpoints.</summary>
@@ -212,6 +271,8 @@ namespace ModularClient.Example
         static Button CommandButton(UICommandState.UICommandType type, Transform parent, ModularGenericUI ui, string handler, int states, List<UICommandState> list)
         {
             var b = Button(type + "Button", parent);
+            ((RectTransform)b.transform).sizeDelta = new Vector2(64, 64);
+            Collide(b.gameObject, list.Count * 80 - 320, -300);
             Relay(b.gameObject, "onPointerClick", ui, handler);
             HoverFeedback(b.gameObject);
             var state = new UICommandState
@@ -257,6 +318,7 @@ namespace ModularClient.Example
             ((RectTransform)sliderObject.transform).sizeDelta = new Vector2(800, 20);
             info.slider = sliderObject.AddComponent<Slider>();
             info.slider.wholeNumbers = true;
+            Collide(sliderObject, 0, -220);
             Ui("Fill", sliderObject.transform).AddComponent<Image>();
             foreach (var (ev, handler) in new[] { ("onPointerDown", "OnPointDownSlider"), ("onPointerUp", "OnPointUpSlider"), ("onPointerEnter", "OnPointEnterSlider"), ("onPointerExit", "OnPointExitSlider") })
                 Relay(sliderObject, ev, ui, handler);
@@ -284,6 +346,7 @@ namespace ModularClient.Example
 
             info.fullListButton = Button("FullListButton", canvas.transform);
             Relay(info.fullListButton.gameObject, "onPointerClick", ui, "OnClickFullList");
+            Collide(info.fullListButton.gameObject, 440, -220);
             info.fullListSprites = new List<Sprite> { Sprite("FullListClosed", 32, 32), Sprite("FullListOpen", 32, 32) };
             info.fullListVerticalLine = Ui("FullListLine", canvas.transform).AddComponent<Image>();
             var fullCanvas = Ui("FullListCanvas", canvas.transform);
@@ -295,6 +358,8 @@ namespace ModularClient.Example
             fullList.verticalLayoutGroup = Ui("Content", fullScroll.transform).AddComponent<VerticalLayoutGroup>();
             fullList.rcScroll.content = (RectTransform)fullList.verticalLayoutGroup.transform;
             Relay(fullScroll, "onPointerDown", ui, "OnPointerDownScrollRect");
+            ((RectTransform)fullScroll.transform).sizeDelta = new Vector2(300, 120);
+            Collide(fullScroll, 440, 0);
             var scrollDrag = fullScroll.AddComponent<DragEvent>();
             foreach (var (field, handler) in new[] { ("onBeginDrag", "OnBeginDragScrollRect"), ("onEndDrag", "OnEndDragScrollRect") })
             {
@@ -303,6 +368,7 @@ namespace ModularClient.Example
                 typeof(DragEvent).GetField(field).SetValue(scrollDrag, ev);
             }
             var entry = Ui("FullListElement");
+            ((RectTransform)entry.transform).sizeDelta = new Vector2(300, 60);
             var element = entry.AddComponent<FullListElement>();
             element.image = entry.AddComponent<Image>();
             element.textComponent = Label("Name", entry.transform);
@@ -336,9 +402,13 @@ namespace ModularClient.Example
             ui.exitPopupInfo = exit;
             exit.canvas = Ui("ExitPopup", canvas.transform);
             exit.text_message = Label("Message", exit.canvas.transform);
-            Relay(Button("ExitYesButton", exit.canvas.transform).gameObject, "onPointerClick", ui, "OnClickExitYes");
-            Relay(Button("ExitCancelButton", exit.canvas.transform).gameObject, "onPointerClick", ui, "OnClickExitCancel");
-            Relay(Button("LobbyButton", exit.canvas.transform).gameObject, "onPointerClick", ui, "OnChangeLobbyScene");
+            var handlers = new[] { ("ExitYesButton", "OnClickExitYes"), ("ExitCancelButton", "OnClickExitCancel"), ("LobbyButton", "OnChangeLobbyScene") };
+            for (int i = 0; i < handlers.Length; i++)
+            {
+                var b = Button(handlers[i].Item1, exit.canvas.transform).gameObject;
+                Relay(b, "onPointerClick", ui, handlers[i].Item2);
+                Collide(b, i * 150 - 150, 0);
+            }
             canvas.AddComponent<ExitApplication>().uiElements.AddRange(ui.commandStates.Select(c => c.buttonUI.gameObject));
 
             cameraSetting.transform.GetChild(1).GetComponent<IntroCamera>().onInterrupted.AddPersistentListener(ui, "OnInterrupted");

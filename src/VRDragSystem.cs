@@ -207,7 +207,7 @@ namespace telnotia
             Vector3 position = pointerData.position;
             switch (slider.direction)
             {
-                case Slider.Direction.RightToLeft:
+                case Slider.Direction.LeftToRight:
                     {
                         valueMax = rectTransform.rect.width;
                         float v = (-valueMax * 0.5f);
@@ -215,7 +215,7 @@ namespace telnotia
                         valueDist = Mathf.Abs(v) + value;
                     }
                     break;
-                case Slider.Direction.LeftToRight:
+                case Slider.Direction.RightToLeft:
                     {
                         valueMax = rectTransform.rect.width;
                         float v = (valueMax * 0.5f);
@@ -223,7 +223,7 @@ namespace telnotia
                         valueDist = Mathf.Abs(v) - value;
                     }
                     break;
-                case Slider.Direction.TopToBottom:
+                case Slider.Direction.BottomToTop:
                     {
                         valueMax = rectTransform.rect.height;
                         float v = (-valueMax * 0.5f);
@@ -231,7 +231,7 @@ namespace telnotia
                         valueDist = Mathf.Abs(v) + value;
                     }
                     break;
-                case Slider.Direction.BottomToTop:
+                case Slider.Direction.TopToBottom:
                     {
                         valueMax = rectTransform.rect.height;
                         float v = (valueMax * 0.5f);

@@ -123,8 +123,15 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour { protected virtual void Start() { } }
 
+    /// <summary>Runs its enabled input module each frame, as Unity's event system does.</summary>
     public class EventSystem : UIBehaviour
     {
+        void Update()
+        {
+            foreach (var module in GetComponents<BaseInputModule>())
+                if (module.enabled) module.Process();
+        }
+
         public static EventSystem current => FindObjectOfType<EventSystem>();
         public GameObject currentSelectedGameObject { get; private set; }
         public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;

@@ -266,17 +266,17 @@ namespace UnityEngine
     }
 
     public class Collider : Component { }
-    /// <summary>An axis-aligned box around its object's position, in world units.</summary>
+    /// <summary>An axis-aligned box around its object's position, its size scaled as the object is.</summary>
     public class BoxCollider : Collider
     {
         public Vector3 size = Vector3.one;
         internal float? Intersect(Ray ray)
         {
-            Vector3 c = transform.position;
+            Vector3 c = transform.position, extent = Vector3.Scale(size, transform.lossyScale);
             float tmin = 0, tmax = float.MaxValue;
             for (int i = 0; i < 3; i++)
             {
-                float o = ray.origin[i], d = ray.direction[i], lo = c[i] - size[i] / 2, hi = c[i] + size[i] / 2;
+                float o = ray.origin[i], d = ray.direction[i], lo = c[i] - Math.Abs(extent[i]) / 2, hi = c[i] + Math.Abs(extent[i]) / 2;
                 if (Math.Abs(d) < 1e-6f) { if (o < lo || o > hi) return null; continue; }
                 float t1 = (lo - o) / d, t2 = (hi - o) / d;
                 if (t1 > t2) (t1, t2) = (t2, t1);

@@ -134,7 +134,22 @@ namespace UnityEngine.UI
 
     public abstract class LayoutGroup : UIBehaviour { }
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup { public float spacing { get; set; } }
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
+    /// <summary>Stacks its active children top-down, each as tall as its LayoutElement asks (else its rect).</summary>
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+        void LateUpdate()
+        {
+            float y = 0;
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                if (!(transform.GetChild(i) is RectTransform child) || !child.gameObject.activeSelf) continue;
+                var element = child.GetComponent<LayoutElement>();
+                float h = element != null && element.preferredHeight >= 0 ? element.preferredHeight : child.sizeDelta.y;
+                child.anchoredPosition = new Vector2(0, -y - h / 2);
+                y += h + spacing;
+            }
+        }
+    }
 
     public class LayoutElement : UIBehaviour
     {
