@@ -178,6 +178,8 @@ namespace ModularClient.Example
                 output.WriteLine($"  {s.name}: {s.value.ToString(CultureInfo.InvariantCulture)} / {s.maxValue.ToString(CultureInfo.InvariantCulture)}");
             foreach (var i in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.sprite != null))
                 output.WriteLine($"  {i.name}: image {i.sprite.name} {i.sprite.rect.width}x{i.sprite.rect.height}");
+            foreach (var h in UnityEngine.Object.FindObjectsOfType<HighlightingSystem.Highlighter>().Where(h => h.flashing))
+                output.WriteLine($"  highlight: {h.name} flashing");
             foreach (var text in GUI.drawn.Where(d => d.Length > 0)) output.WriteLine("  overlay: " + text);
             foreach (var a in UnityEngine.Object.FindObjectsOfType<AudioSource>())
                 output.WriteLine($"  sound: music {(a.isPlaying && a.clip != null ? a.clip.name : "-")}, effects [{string.Join(", ", a.oneShots.Select(o => o.clip.name))}]");

@@ -16,6 +16,8 @@ namespace ModularClient.Example
         public bool Offline;
         /// <summary>The headset model the VR runtime reports ("" when none is connected).</summary>
         public string VrModel = "";
+        /// <summary>The product scene's FPSDisplay.showFramerate, as set in its inspector.</summary>
+        public bool ShowFramerate;
         /// <summary>The folder the program runs from: the account file and PlayerPrefs go here.</summary>
         public string Home = Path.Combine(Path.GetTempPath(), "ModularClient");
         /// <summary>The stand-in servers' data folder.</summary>

@@ -64,6 +64,9 @@ namespace ModularClient.Example
             environment.backLight = new GameObject("BackLight");
             environment.useBackLight = false;
 
+            new GameObject("FPSDisplay").AddComponent<FPSDisplay>().showFramerate = settings.ShowFramerate;
+            new GameObject("TestLoopCtrl").AddComponent<TestLoopCtrl>().target = units[0].obj;
+
             var ui = GenericUI(cameraSetting);
             VrRig(cameraSetting, new List<Canvas> { ui.GetComponent<Canvas>() });
         }

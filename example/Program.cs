@@ -1,4 +1,4 @@
-// The start: dotnet run --project example -- [--offline] [--home DIR] [--vr-model NAME] [--menu-port N] [--http-port N]
+// The start: dotnet run --project example -- [--offline] [--home DIR] [--vr-model NAME] [--fps] [--menu-port N] [--http-port N]
 // Starts the stand-in servers on 127.0.0.1, then the client at its login scene, and reads the
 // user's commands from standard input while frames run.
 using System;
@@ -22,6 +22,7 @@ namespace ModularClient.Example
                     case "--offline": settings.Offline = true; break;
                     case "--home": settings.Home = args[++i]; break;
                     case "--vr-model": settings.VrModel = args[++i]; break;
+                    case "--fps": settings.ShowFramerate = true; break;
                     case "--menu-port": menuPort = int.Parse(args[++i]); break;
                     case "--http-port": httpPort = int.Parse(args[++i]); break;
                 }
