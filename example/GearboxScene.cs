@@ -16,9 +16,7 @@ namespace ModularClient.Example
 
         public static void Build(HostSettings settings)
         {
-            var bucket = new GameObject("SoundBucket").AddComponent<SoundBucket>();
-            bucket.backgrounds.Add(Clip("bgm", 60f));
-            bucket.sounds.Add(Clip("click", 0.3f));
+            Sounds(new[] { ("bgm", 60f) }, ("click", 0.3f));
 
             var viewpoints = new TextAsset(ProductScene.Viewpoints) { name = "GearboxViewpoints" };
             var cameraSetting = ProductScene.Cameras(viewpoints);

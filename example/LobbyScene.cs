@@ -15,11 +15,7 @@ namespace ModularClient.Example
 
         public static void Build(HostSettings settings)
         {
-            var bucket = new GameObject("SoundBucket").AddComponent<SoundBucket>();
-            bucket.backgrounds.Add(Clip("intro", 30f));
-            bucket.sounds.Add(Clip("hover", 0.2f));
-            bucket.sounds.Add(Clip("click", 0.3f));
-            bucket.sounds.Add(Clip("alarm", 1.0f));
+            Sounds(new[] { ("intro", 30f) }, ("hover", 0.2f), ("click", 0.3f), ("alarm", 1.0f));
 
             var language = new GameObject("LanguagePack").AddComponent<LanguagePack>();
             language.use = true;

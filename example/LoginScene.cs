@@ -22,13 +22,7 @@ namespace ModularClient.Example
             new GameObject("TC6").AddComponent<ModularTC6>();
             new GameObject("LogControl").AddComponent<LogControl>().useLog = true;
 
-            var bucket = new GameObject("SoundBucket").AddComponent<SoundBucket>();
-            bucket.backgrounds.Add(Clip("intro", 30f));
-            bucket.backgrounds.Add(Clip("bgm", 60f));
-            bucket.sounds.Add(Clip("hover", 0.2f));
-            bucket.sounds.Add(Clip("click", 0.3f));
-            bucket.sounds.Add(Clip("ruler_snap", 0.2f));
-            bucket.sounds.Add(Clip("alarm", 1.0f));
+            Sounds(new[] { ("intro", 30f), ("bgm", 60f) }, ("hover", 0.2f), ("click", 0.3f), ("ruler_snap", 0.2f), ("alarm", 1.0f));
 
             var canvas = Ui("LoginCanvas");
             canvas.AddComponent<Canvas>();

@@ -37,12 +37,7 @@ namespace ModularClient.Example
 
         public static void Build(HostSettings settings)
         {
-            var bucket = new GameObject("SoundBucket").AddComponent<SoundBucket>();
-            bucket.backgrounds.Add(Clip("bgm", 60f));
-            bucket.sounds.Add(Clip("hover", 0.2f));
-            bucket.sounds.Add(Clip("click", 0.3f));
-            bucket.sounds.Add(Clip("ruler_snap", 0.2f));
-            bucket.sounds.Add(Clip("alarm", 1.0f));
+            Sounds(new[] { ("bgm", 60f) }, ("hover", 0.2f), ("click", 0.3f), ("ruler_snap", 0.2f), ("alarm", 1.0f));
 
             var language = new GameObject("LanguagePack").AddComponent<LanguagePack>();
             language.use = true;
@@ -325,13 +320,8 @@ namespace ModularClient.Example
             Ui("Fill", sliderObject.transform).AddComponent<Image>();
             foreach (var (ev, handler) in new[] { ("onPointerDown", "OnPointDownSlider"), ("onPointerUp", "OnPointUpSlider"), ("onPointerEnter", "OnPointEnterSlider"), ("onPointerExit", "OnPointExitSlider") })
                 Relay(sliderObject, ev, ui, handler);
-            var drag = sliderObject.AddComponent<DragEvent>();
             foreach (var (field, handler) in new[] { ("onDrag", "OnDragSlider"), ("onBeginDrag", "OnBeginDragSlider"), ("onEndDrag", "OnEndDragSlider") })
-            {
-                var ev = new telnotia.EventHandler.ParamEvent();
-                ev.AddPersistentListener(ui, handler);
-                typeof(DragEvent).GetField(field).SetValue(drag, ev);
-            }
+                Relay<DragEvent>(sliderObject, field, ui, handler);
             info.slider.onValueChanged.AddPersistentListener(ui, "OnChangeSlider");
 
             var rulers = Ui("Rulers", sliderObject.transform).AddComponent<SliderEvent>();
@@ -363,13 +353,8 @@ namespace ModularClient.Example
             Relay(fullScroll, "onPointerDown", ui, "OnPointerDownScrollRect");
             ((RectTransform)fullScroll.transform).sizeDelta = new Vector2(300, 120);
             Collide(fullScroll, 440, 0);
-            var scrollDrag = fullScroll.AddComponent<DragEvent>();
             foreach (var (field, handler) in new[] { ("onBeginDrag", "OnBeginDragScrollRect"), ("onEndDrag", "OnEndDragScrollRect") })
-            {
-                var ev = new telnotia.EventHandler.ParamEvent();
-                ev.AddPersistentListener(ui, handler);
-                typeof(DragEvent).GetField(field).SetValue(scrollDrag, ev);
-            }
+                Relay<DragEvent>(fullScroll, field, ui, handler);
             var entry = Ui("FullListElement");
             ((RectTransform)entry.transform).sizeDelta = new Vector2(300, 60);
             var element = entry.AddComponent<FullListElement>();

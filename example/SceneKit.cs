@@ -70,14 +70,27 @@ namespace ModularClient.Example
         }
 
         /// <summary>A PointerEvent relay entry (onPointerEnter, onPointerClick, ...) calling target.method(EventHandler).</summary>
-        public static PointerEvent Relay(GameObject go, string pointerEvent, Object target, string method)
+        public static PointerEvent Relay(GameObject go, string pointerEvent, Object target, string method) =>
+            Relay<PointerEvent>(go, pointerEvent, target, method);
+
+        /// <summary>A relay entry of a PointerEvent or DragEvent (onDrag, onBeginDrag, onEndDrag) calling target.method(EventHandler).</summary>
+        public static T Relay<T>(GameObject go, string eventName, Object target, string method) where T : telnotia.EventHandler
         {
-            var relay = go.GetComponent<PointerEvent>() ?? go.AddComponent<PointerEvent>();
-            var field = typeof(PointerEvent).GetField(pointerEvent);
+            var relay = go.GetComponent<T>() ?? go.AddComponent<T>();
+            var field = typeof(T).GetField(eventName);
             var ev = (telnotia.EventHandler.ParamEvent)field.GetValue(relay);
             if (ev == null) field.SetValue(relay, ev = new telnotia.EventHandler.ParamEvent());
             ev.AddPersistentListener(target, method);
             return relay;
+        }
+
+        /// <summary>The scene's SoundBucket with blank clips of the given names and lengths.</summary>
+        public static SoundBucket Sounds((string name, float length)[] backgrounds, params (string name, float length)[] effects)
+        {
+            var bucket = new GameObject("SoundBucket").AddComponent<SoundBucket>();
+            foreach (var (name, length) in backgrounds) bucket.backgrounds.Add(Clip(name, length));
+            foreach (var (name, length) in effects) bucket.sounds.Add(Clip(name, length));
+            return bucket;
         }
 
         /// <summary>Hover feedback on a control: UIHoverEvent driven through the PointerEvent relay.</summary>

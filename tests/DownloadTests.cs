@@ -87,7 +87,7 @@ namespace ModularClient.Tests
         public void No_server_at_all_gives_Network_Error_and_lobby_and_cancel_go_back_to_the_lobby()
         {
             run = new ClientRun();
-            DataParams.bundlesUrl = "http://127.0.0.1:" + FreePort() + "/files/products/Pump";
+            DataParams.bundlesUrl = "http://127.0.0.1:" + Support.FreePort() + "/files/products/Pump";
             Engine.LoadSceneNow(DownloadScene.Name);
             Assert.True(Host.RunUntil(() => Percent == "Network Error"));
             ClientRun.Click("LobbyButton");
@@ -99,14 +99,6 @@ namespace ModularClient.Tests
             Assert.Equal(LobbyScene.Name, Engine.ActiveScene);
         }
 
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
 
         [Fact]
         public void A_stalled_answer_gives_Timeout_Error()

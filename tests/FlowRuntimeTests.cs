@@ -4,7 +4,6 @@ using System.IO;
 using telnotia;
 using UnityEngine;
 using Xunit;
-using static telnotia.ConnectionInternal;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -22,6 +21,7 @@ namespace ModularClient.Tests
         readonly HideObjectAsync hideAsync;
         readonly GameObject unitObject, hidden;
         readonly List<string> seen = new List<string>();
+        readonly ModularClient.Example.FlowGraph graph;
 
         public FlowRuntimeTests()
         {
@@ -31,27 +31,23 @@ namespace ModularClient.Tests
             unitObject = new GameObject("Unit1");
             hidden = new GameObject("Cover");
 
-            flowStart = Add<FlowStart>(0, ConnectionType.Output);
+            var graph = new ModularClient.Example.FlowGraph(holder);
+            flowStart = graph.Add<FlowStart>();
             flowStart.flowName = "Disassemble";
             flowStart.assembleName = "Pump disassembly";
             flowStart.active = true;
-            unit = Add<UnitStart>(1, ConnectionType.Both);
+            unit = graph.Add<UnitStart>(flowStart);
             unit.unitName = "Cover";
             unit.unitObject = unitObject;
-            action = Add<ActionStart>(2, ConnectionType.Both);
+            action = graph.Add<ActionStart>(unit);
             action.actionName = "Unscrew";
-            delay = Add<TimeDelay>(3, ConnectionType.Both);
+            delay = graph.Add<TimeDelay>(action);
             delay.delay = 500;
-            flowEnd = Add<FlowEnd>(4, ConnectionType.Input);
-            hideAsync = Add<HideObjectAsync>(5, ConnectionType.Input);
+            flowEnd = graph.Add<FlowEnd>(delay);
+            hideAsync = graph.Add<HideObjectAsync>(unit); // input-only: a sibling of the unit's child
             hideAsync.hiddenObjects = new[] { hidden };
             hideAsync.delays = new[] { 0.2f };
-
-            Connect(flowStart, unit);
-            Connect(unit, action);
-            Connect(unit, hideAsync);
-            Connect(action, delay);
-            Connect(delay, flowEnd);
+            this.graph = graph;
 
             FlowStart.onUpdateProcessName = s => seen.Add("process:" + s);
             UnitStart.onUpdateUnitName = s => seen.Add("unit:" + s);
@@ -69,19 +65,6 @@ namespace ModularClient.Tests
             FlowEnd.onUpdateSliderCompleted = null;
             Engine.Reset();
         }
-
-        T Add<T>(int uid, ConnectionType type) where T : Node
-        {
-            var n = holder.gameObject.AddComponent<T>();
-            n.uid = uid;
-            n.connectType = type;
-            if (type != ConnectionType.Output) n.inPoint = new ConnectionPoint { node = n };
-            if (type != ConnectionType.Input) n.outPoint = new ConnectionPoint { node = n };
-            holder.nodes.Add(n);
-            return n;
-        }
-
-        void Connect(Node from, Node to) => holder.AddConnection(to.inPoint, from.outPoint, null);
 
         [Fact]
         public void Load_chains_children_puts_input_only_nodes_as_siblings_and_finds_roots()
@@ -144,7 +127,7 @@ namespace ModularClient.Tests
         [Fact]
         public void Lookups_find_flows_units_and_start_nodes()
         {
-            var second = Add<FlowStart>(6, ConnectionType.Output);
+            var second = graph.Add<FlowStart>();
             second.flowName = "Assemble";
             holder.Load(false);
 
@@ -160,6 +143,13 @@ namespace ModularClient.Tests
             Assert.Same(flowStart, holder.FindTypeOfRootNode(typeof(FlowStart)));
             Assert.False(holder.CheckConnectionValidation(unit.inPoint, flowStart.outPoint));
             Assert.True(holder.CheckConnectionValidation(flowEnd.inPoint, flowStart.outPoint));
+
+            holder.AddActiveFlow(holder.dic[0]);
+            holder.ResetDataHolder();
+            Assert.Empty(holder.nodes);
+            Assert.Empty(holder.connections);
+            Assert.Empty(holder.roots);
+            Assert.Equal(0, holder.GetActiveFlowCount());
         }
 
         [Fact]

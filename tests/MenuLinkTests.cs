@@ -21,14 +21,6 @@ namespace ModularClient.Tests
         UXServerControl control;
 
         string Data => Path.Combine(home, "data");
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
 
         MenuServer StartServer(int port)
         {
@@ -67,7 +59,7 @@ namespace ModularClient.Tests
         [Fact]
         public void Connects_at_launch_and_reconnects_while_the_server_is_down_then_up()
         {
-            int port = FreePort();
+            int port = Support.FreePort();
             StartClient(port);
             Assert.False(Host.RunUntil(() => TCPAPI.Instance.connectSuccess, 1));
 

@@ -39,6 +39,16 @@ namespace ModularClient.Tests
             AccountRecord.rememberAccountCheck = AccountRecord.useVRDeviceCheck = false;
         }
 
+        /// <summary>A loopback port nothing listens on.</summary>
+        public static int FreePort()
+        {
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
         /// <summary>Loads a scene made by the given builder, as the engine loads a scene.</summary>
         public static void Scene(string name, Action build)
         {
