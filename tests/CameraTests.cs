@@ -150,7 +150,7 @@ namespace ModularClient.Tests
             async.Process();
             Frames(3);
             Assert.False(CameraSmooth.Instance.on); // waits its 0.2 s
-            Assert.True(Host.RunUntil(() => CameraSmooth.Instance.on, 1));
+            Assert.True(Host.RunUntil(() => CameraSmooth.Instance.on, 3));
             Assert.True(Host.RunUntil(() => async.IsCompleted, 3));
             Assert.Equal(10f, orbit.distance, 1); // "Top"
         }

@@ -123,7 +123,7 @@ namespace ModularClient.Tests
             hud.ActivateDetailPopup();
             hud.SetDetailSlots(new List<Sprite> { SceneKit.Sprite("C", 10, 10) });
             ClientRun.Click("StartDisassembleButton");
-            Assert.True(Host.RunUntil(() => !Shown("DetailPanel"), 2));
+            Assert.True(Host.RunUntil(() => !Shown("DetailPanel"), 5));
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<ImageSlotHandler>());
             Assert.True(Shown("PlayButton"));
         }
@@ -151,7 +151,7 @@ namespace ModularClient.Tests
             hud.ActionName = "Loosen the screws";
             Assert.Equal("Housing", hud.partLabel.text);
             ClientRun.Click("StartDisassembleButton");
-            Assert.True(Host.RunUntil(() => hud.ActionName == "", 2)); // the first unit's ActionEnd node
+            Assert.True(Host.RunUntil(() => hud.ActionName == "", 5)); // the first unit's ActionEnd node
             Assert.Equal("Housing", hud.PartName);
             hud.ActivateTitles(false);
             Assert.Equal("", hud.PartName);

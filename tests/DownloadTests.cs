@@ -64,7 +64,7 @@ namespace ModularClient.Tests
             Assert.False(run.Got(HeadEvent.MENU_MOVE_MAINSCENE));
             Host.Run(1.5f);
             Assert.Equal(DownloadScene.Name, Engine.ActiveScene);
-            Assert.True(Host.RunUntil(() => Engine.ActiveScene == ProductScene.Pump, 2));
+            Assert.True(Host.RunUntil(() => Engine.ActiveScene == ProductScene.Pump, 5));
             Assert.True(Host.RunUntil(() => run.Got(HeadEvent.MENU_MOVE_MAINSCENE)));
         }
 

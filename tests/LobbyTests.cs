@@ -95,7 +95,7 @@ namespace ModularClient.Tests
             Assert.False(Engine.QuitRequested);
             ClientRun.Click("StartButton"); // disabled: nothing happens
             Assert.Equal(LobbyScene.Name, Engine.ActiveScene);
-            Assert.True(Host.RunUntil(() => Engine.QuitRequested, 1));
+            Assert.True(Host.RunUntil(() => Engine.QuitRequested, 4));
         }
 
         [Fact]

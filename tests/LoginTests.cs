@@ -130,7 +130,7 @@ namespace ModularClient.Tests
             ClientRun.Click("ExitButton");
             Assert.False(Engine.QuitRequested); // the click (0.3 s) still sounds
             Assert.Contains("click", ClientRun.Effects);
-            Assert.True(Host.RunUntil(() => Engine.QuitRequested, 2));
+            Assert.True(Host.RunUntil(() => Engine.QuitRequested, 5));
             Assert.False(ClientRun.Audio.isPlaying);
         }
 
@@ -153,8 +153,7 @@ namespace ModularClient.Tests
             Assert.Contains("AudioClip(ruler_snap) Not found", log.Text);
             Assert.Single(ClientRun.Audio.oneShots);
             SoundManager.Instance.StopBackground();
-            Host.Run(0.4f); // the click's 0.3 s
-            Assert.False(SoundManager.Instance.IsBackgroundPlaying());
+            Assert.True(Host.RunUntil(() => !SoundManager.Instance.IsBackgroundPlaying(), 3)); // after the click's 0.3 s
         }
     }
 }

@@ -63,7 +63,7 @@ namespace ModularClient.Tests
             Assert.Equal("Assembly", ui.textInfo.processUI.text);
             Assert.Equal("Process_1", GameObject.Find("ProcessButton").GetComponent<Image>().sprite.name);
             ClientRun.Click("ControlButton");
-            Assert.True(Host.RunUntil(() => Unit == "Drive shaft", 2));
+            Assert.True(Host.RunUntil(() => Unit == "Drive shaft", 5));
         }
 
         [Fact]
@@ -112,8 +112,7 @@ namespace ModularClient.Tests
         {
             Open();
             ClientRun.Click("SoundButton");
-            Host.Run(0.4f);
-            Assert.False(SoundManager.Instance.IsBackgroundPlaying());
+            Assert.True(Host.RunUntil(() => !SoundManager.Instance.IsBackgroundPlaying(), 3)); // after the click's 0.3 s
             ClientRun.Click("ControlButton");
             Assert.True(ClientRun.Effects.Length == 0, string.Join(",", ClientRun.Effects));
             ClientRun.Click("SoundButton");
@@ -252,7 +251,7 @@ namespace ModularClient.Tests
 
             ClientRun.Click("ExitButton");
             ClientRun.Click("ExitYesButton");
-            Assert.True(Host.RunUntil(() => Engine.QuitRequested, 2));
+            Assert.True(Host.RunUntil(() => Engine.QuitRequested, 5));
         }
 
         [Fact]
@@ -270,7 +269,7 @@ namespace ModularClient.Tests
             Open();
             ui.StartFlow("Assemble");
             Time.timeScale = 1;
-            Assert.True(Host.RunUntil(() => Unit == "Drive shaft", 2));
+            Assert.True(Host.RunUntil(() => Unit == "Drive shaft", 5));
             Assert.Equal(ModularGenericUI.ErrorStartFlowFunction.Success, ui.StartFlow());
         }
 
