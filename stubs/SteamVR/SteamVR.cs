@@ -12,7 +12,6 @@ namespace Valve.VR
     {
         readonly Dictionary<SteamVR_Input_Sources, bool> state = new Dictionary<SteamVR_Input_Sources, bool>();
         readonly Dictionary<SteamVR_Input_Sources, int> changedAt = new Dictionary<SteamVR_Input_Sources, int>();
-        public string fullPath { get; internal set; }
 
         /// <summary>Host: press or release on one hand; down / up last for the next frame.</summary>
         public void SetState(SteamVR_Input_Sources hand, bool pressed)
@@ -36,7 +35,6 @@ namespace Valve.VR
     public class SteamVR_Action_Vector2
     {
         readonly Dictionary<SteamVR_Input_Sources, Vector2> axis = new Dictionary<SteamVR_Input_Sources, Vector2>();
-        public string fullPath { get; internal set; }
         /// <summary>Host: the pad position on one hand.</summary>
         public void SetAxis(SteamVR_Input_Sources hand, Vector2 value) => axis[hand] = value;
         public Vector2 GetAxis(SteamVR_Input_Sources inputSource) => axis.TryGetValue(inputSource, out var v) ? v : Vector2.zero;
@@ -44,8 +42,7 @@ namespace Valve.VR
 
     public class SteamVR_ActionSet
     {
-        public string name { get; internal set; }
-        public bool active { get; private set; }
+        internal bool active;
         public void Activate(SteamVR_Input_Sources activateForSource = SteamVR_Input_Sources.Any, int priority = 0, bool disableAllOtherActionSets = false) => active = true;
     }
 
@@ -57,19 +54,19 @@ namespace Valve.VR
 
         public static SteamVR_ActionSet GetActionSet(string actionSetName, bool caseSensitive = false, bool returnNulls = false)
         {
-            if (!sets.TryGetValue(actionSetName, out var s)) sets[actionSetName] = s = new SteamVR_ActionSet { name = actionSetName };
+            if (!sets.TryGetValue(actionSetName, out var s)) sets[actionSetName] = s = new SteamVR_ActionSet();
             return s;
         }
         public static SteamVR_Action_Boolean GetBooleanAction(string actionSetName, string actionName, bool caseSensitive = false)
         {
             string path = "/actions/" + actionSetName + "/in/" + actionName;
-            if (!booleans.TryGetValue(path, out var a)) booleans[path] = a = new SteamVR_Action_Boolean { fullPath = path };
+            if (!booleans.TryGetValue(path, out var a)) booleans[path] = a = new SteamVR_Action_Boolean();
             return a;
         }
         public static SteamVR_Action_Vector2 GetVector2Action(string actionSetName, string actionName, bool caseSensitive = false)
         {
             string path = "/actions/" + actionSetName + "/in/" + actionName;
-            if (!vectors.TryGetValue(path, out var a)) vectors[path] = a = new SteamVR_Action_Vector2 { fullPath = path };
+            if (!vectors.TryGetValue(path, out var a)) vectors[path] = a = new SteamVR_Action_Vector2();
             return a;
         }
     }

@@ -17,10 +17,9 @@ namespace UnityEngine
     }
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) =>
-            new Sprite { texture = texture, rect = rect, name = texture?.name };
+            new Sprite { rect = rect, name = texture?.name };
     }
     public class Material : Object
     {
@@ -49,9 +48,8 @@ namespace UnityEngine
     {
         public float length { get; set; }
         public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
-        /// <summary>Host: the last time sampled on each object (nothing is drawn).</summary>
-        public Dictionary<GameObject, float> sampled { get; } = new Dictionary<GameObject, float>();
-        public void SampleAnimation(GameObject go, float time) => sampled[go] = time;
+        /// <summary>Poses the object at that time: nothing is drawn here.</summary>
+        public void SampleAnimation(GameObject go, float time) { }
     }
 
     public sealed class AnimationState
@@ -61,17 +59,15 @@ namespace UnityEngine
         public float length => clip.length;
         public float speed { get; set; } = 1;
         public float time { get; set; }
-        public string name => clip.name;
     }
 
     public sealed class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-        public AnimationClip clip { get; set; }
-        public void AddClip(AnimationClip c, string newName) { states[newName] = new AnimationState { clip = c }; if (clip == null) clip = c; }
+        /// <summary>Host: a clip the animation can play under the given name.</summary>
+        public void AddClip(AnimationClip c, string newName) => states[newName] = new AnimationState { clip = c };
         public AnimationState this[string name] => states.TryGetValue(name, out var s) ? s : null;
         public bool isPlaying => states.Values.Any(s => s.playing);
-        public bool IsPlaying(string name) => states.TryGetValue(name, out var s) && s.playing;
         public bool Play(string animation)
         {
             if (!states.TryGetValue(animation, out var s)) return false;
@@ -79,7 +75,6 @@ namespace UnityEngine
             s.playing = true;
             return true;
         }
-        public bool Play() => clip != null && Play(clip.name);
         public void Stop() { foreach (var s in states.Values) s.playing = false; }
 
         internal void Tick(float dt)
@@ -113,7 +108,6 @@ namespace UnityEngine
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.gameObject.tag == "MainCamera");
         public int cullingMask { get; set; } = -1;
         public float farClipPlane { get; set; } = 1000;
-        public float fieldOfView { get; set; } = 60;
     }
 
     public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
@@ -121,13 +115,11 @@ namespace UnityEngine
     {
         public RenderMode renderMode { get; set; }
         public int sortingOrder { get; set; }
-        public Camera worldCamera { get; set; }
     }
 
     public class Renderer : Component
     {
         Material[] materials = { new Material() };
-        public bool enabled { get; set; } = true;
         public string sortingLayerName { get; set; } = "Default";
         public Material material { get => materials[0]; set => materials = new[] { value }; }
         public Material sharedMaterial { get => materials[0]; set => materials = new[] { value }; }
@@ -138,7 +130,7 @@ namespace UnityEngine
     {
         public float startWidth { get; set; }
         public float endWidth { get; set; }
-        public Vector3[] positions { get; } = new Vector3[2];
+        internal Vector3[] positions { get; } = new Vector3[2];
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
     }
 
@@ -153,11 +145,8 @@ namespace UnityEngine
         public bool isPlaying => playing || oneShots.Count > 0;
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float volume { get; set; } = 1;
-        public bool mute { get; set; }
         public void Play() { if (clip == null) return; playing = true; played = 0; }
         public void Pause() => playing = false;
-        public void UnPause() => playing = clip != null;
         public void Stop() { playing = false; played = 0; }
         public void PlayOneShot(AudioClip clip) { if (clip != null) oneShots.Add((clip, clip.length)); }
 

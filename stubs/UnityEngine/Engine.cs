@@ -58,7 +58,6 @@ namespace UnityEngine
             routine.finished = true;
             coroutines.Remove(routine);
         }
-        public void StopCoroutine(IEnumerator routine) => StopCoroutine(coroutines.FirstOrDefault(c => c.stack.Contains(routine)));
         public void StopAllCoroutines()
         {
             foreach (var c in coroutines) c.finished = true;
@@ -67,9 +66,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time) => invokes.Add((methodName, Time.time + time, -1));
         public void InvokeRepeating(string methodName, float time, float repeatRate) => invokes.Add((methodName, Time.time + time, repeatRate));
         public void CancelInvoke() => invokes.Clear();
-        public void CancelInvoke(string methodName) => invokes.RemoveAll(i => i.method == methodName);
-        public bool IsInvoking(string methodName) => invokes.Any(i => i.method == methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 
     /// <summary>The host's side of the engine: frame loop, scene builders, quit flag.</summary>
@@ -299,7 +295,7 @@ namespace UnityEngine
             co.owner.coroutines.Remove(co);
         }
 
-        internal static T Clone<T>(T original, Transform parent) where T : Object
+        internal static T Clone<T>(T original) where T : Object
         {
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null) { var copy = (Object)CloneFields(original); return (T)copy; }
@@ -311,7 +307,6 @@ namespace UnityEngine
             foreach (var pair in map.ToArray())
                 if (pair.Key is MonoBehaviour) Remap(pair.Value, map);
             dst.name = src.name + "(Clone)";
-            if (parent != null) dst.transform.SetParent(parent, false);
             var toAwake = pendingAwake.Where(mb => mb.gameObject.transform.root == dst.transform.root).ToArray();
             if (loading == 0)
             {

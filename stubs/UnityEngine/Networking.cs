@@ -58,11 +58,10 @@ namespace UnityEngine.Networking
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
 
-        public string url { get; set; }
-        public string method { get; set; }
+        internal string url, method;
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public long responseCode { get; private set; }
+        long responseCode;
         public string error { get; private set; }
         public bool isDone => done;
         public bool isNetworkError { get; private set; }
@@ -135,7 +134,6 @@ namespace UnityEngine.Networking
             done = true;
         }
 
-        public void Abort() => cancel.Cancel();
         public void Dispose() { cancel.Cancel(); }
     }
 
@@ -146,7 +144,6 @@ namespace UnityEngine.Networking
         internal byte[] bytes;
         volatile bool finished;
         public bool isDone => finished;
-        public byte[] data => bytes;
         public string text => bytes == null ? null : Encoding.UTF8.GetString(bytes);
         internal virtual void Receive(byte[] data, UnityWebRequest request) { bytes = data; finished = true; }
         internal void Fail() => finished = true;

@@ -32,7 +32,6 @@ namespace UnityEngine
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         public static void Destroy(Object obj) { if (Alive(obj)) Engine.destroyQueue.Add(obj); }
-        public static void Destroy(Object obj, float t) => Destroy(obj);
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
@@ -40,8 +39,7 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.keep = true;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Engine.Clone(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Engine.Clone(original, parent);
+        public static T Instantiate<T>(T original) where T : Object => Engine.Clone(original);
 
         public static Object FindObjectOfType(Type type) =>
             Engine.AllComponents().FirstOrDefault(c => type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy);
@@ -70,7 +68,7 @@ namespace UnityEngine
             return default;
         }
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
-        public T[] GetComponents<T>() => go.GetComponents<T>();
+        internal T[] GetComponents<T>() => go.GetComponents<T>();
         public void SendMessage(string methodName) => go.SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => go.SendMessage(methodName, value, options);
     }
@@ -88,7 +86,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb && mb.awoken && go.activeInHierarchy) Engine.Message(this, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled => enabled && go != null && go.activeInHierarchy;
     }
 
     public sealed class GameObject : Object
@@ -98,7 +95,6 @@ namespace UnityEngine
         Transform tr;
 
         public GameObject(string name) : this(name, false) { }
-        public GameObject() : this("New Game Object") { }
         internal GameObject(string name, bool rect)
         {
             this.name = name;
@@ -111,7 +107,7 @@ namespace UnityEngine
         public Transform transform => tr;
         public GameObject gameObject => this;
         public bool activeSelf => active;
-        public bool activeInHierarchy => active && !destroyed && !prefab && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
+        internal bool activeInHierarchy => active && !destroyed && !prefab && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
 
@@ -145,10 +141,10 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault(c => !(c as Object).destroyed);
-        public T[] GetComponents<T>() => components.OfType<T>().Where(c => !(c as Object).destroyed).ToArray();
+        internal T[] GetComponents<T>() => components.OfType<T>().Where(c => !(c as Object).destroyed).ToArray();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         /// <summary>As Unity: this object is always searched; inactive children are skipped unless includeInactive.</summary>
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        internal T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
             Collect(this, list, includeInactive);
@@ -161,7 +157,6 @@ namespace UnityEngine
                 if (inactive || child.gameObject.active) Collect(child.gameObject, list, inactive);
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool found = false;

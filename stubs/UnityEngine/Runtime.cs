@@ -17,9 +17,9 @@ namespace UnityEngine
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
     public enum KeyCode
     {
-        None = 0, Tab = 9, Return = 13, Escape = 27, Space = 32, Alpha6 = 54, A = 97, D = 100, E = 101, F = 102, Q = 113, R = 114, S = 115, W = 119,
+        None = 0, Tab = 9, Alpha6 = 54, A = 97, D = 100, E = 101, F = 102, Q = 113, R = 114, S = 115, W = 119,
         UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, PageUp = 280, PageDown = 281, F8 = 289,
-        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325
+        RightShift = 303, LeftShift = 304, LeftControl = 306, Mouse0 = 323, Mouse1 = 324
     }
 
     public struct Touch
@@ -32,10 +32,7 @@ namespace UnityEngine
     public sealed class SleepTimeout { public const int NeverSleep = -1; }
     public abstract class PropertyAttribute : Attribute { }
     public sealed class HideInInspector : Attribute { }
-    public sealed class SerializeField : Attribute { }
     public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
-    public class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
-    public class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
     public sealed class RequireComponent : Attribute { public RequireComponent(Type requiredComponent) { } }
     public sealed class ExecuteInEditMode : Attribute { }
     public sealed class Event { }
@@ -48,9 +45,8 @@ namespace UnityEngine
         public static ILogger unityLogger { get; } = new Logger();
         static void Write(string text) { if (unityLogger.logEnabled) Console.Out.WriteLine(text); }
         public static void Log(object message) => Write(message?.ToString() ?? "Null");
-        public static void LogWarning(object message) => Write("Warning: " + message);
         public static void LogError(object message) => Write("Error: " + message);
-        public static void LogException(Exception e) => Write("Exception: " + e);
+        internal static void LogException(Exception e) => Write("Exception: " + e);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
     }
@@ -58,12 +54,13 @@ namespace UnityEngine
     public class Time
     {
         static float scale = 1;
-        public static float time { get; private set; }
+        internal static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         /// <summary>Real time, running within a frame too.</summary>
         public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
+        /// <summary>Frames run so far (the SteamVR stand-in dates its button changes by it).</summary>
         public static int frameCount { get; private set; }
         public static float timeScale { get => scale; set => scale = value < 0 ? 0 : value; }
         internal static void Advance(float dt)
@@ -100,7 +97,7 @@ namespace UnityEngine
             axes["Mouse Y"] = (position.y - mouse.y) * 0.1f;
             mouse = position;
         }
-        public static List<Touch> touchList { get; } = new List<Touch>();
+        static readonly List<Touch> touchList = new List<Touch>();
         internal static void EndFrame()
         {
             down.Clear(); up.Clear();
@@ -122,7 +119,6 @@ namespace UnityEngine
         public static Vector3 mousePosition => mouse;
         public static int touchCount => touchList.Count;
         public static Touch[] touches => touchList.ToArray();
-        public static Touch GetTouch(int index) => touchList[index];
     }
 
     public class Application
@@ -142,13 +138,12 @@ namespace UnityEngine
         public static float fogDensity { get; set; } = 0.01f;
         public static float fogStartDistance { get; set; }
         public static float fogEndDistance { get; set; } = 300;
-        public static Material skybox { get; set; }
     }
 
     public sealed class Screen
     {
-        public static int width { get; set; } = 1920;
-        public static int height { get; set; } = 1080;
+        public static int width { get; } = 1920;
+        public static int height { get; } = 1080;
         public static int sleepTimeout { get; set; }
     }
 
@@ -198,7 +193,6 @@ namespace UnityEngine
             System.IO.File.WriteAllText(File, JsonSerializer.Serialize(ints));
         }
         public static int GetInt(string key, int defaultValue) => Ints.TryGetValue(key, out var v) ? v : defaultValue;
-        public static int GetInt(string key) => GetInt(key, 0);
         /// <summary>Host: forget the cached values, as a restarted program would.</summary>
         public static void Reload() => ints = null;
     }

@@ -44,7 +44,7 @@ namespace UnityEngine
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
 
         public Transform parent { get => parentTransform; set => SetParent(value); }
-        public Transform root => parentTransform == null ? this : parentTransform.root;
+        internal Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
@@ -62,19 +62,18 @@ namespace UnityEngine
             else if (was && !gameObject.activeInHierarchy) Engine.Deactivate(gameObject);
         }
 
-        public Vector3 TransformPoint(Vector3 p) => rotation * Vector3.Scale(lossyScale, p) + position;
+        internal Vector3 TransformPoint(Vector3 p) => rotation * Vector3.Scale(lossyScale, p) + position;
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 l = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
             return new Vector3(s.x == 0 ? 0 : l.x / s.x, s.y == 0 ? 0 : l.y / s.y, s.z == 0 ? 0 : l.z / s.z);
         }
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        internal void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 d = worldPosition - position;
             if (d.magnitude > 1e-6f) rotation = Quaternion.LookRotation(d, worldUp);
         }
-        public void LookAt(Transform target) => LookAt(target.position);
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
@@ -82,7 +81,6 @@ namespace UnityEngine
             rotation = q * rotation;
         }
         public void Rotate(Vector3 axis, float angle) => localRot = localRot * Quaternion.AngleAxis(angle, axis);
-        public void Translate(Vector3 translation) => position += rotation * translation;
     }
 
     public sealed class RectTransform : Transform

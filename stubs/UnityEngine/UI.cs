@@ -18,27 +18,23 @@ namespace UnityEngine.UI
         string content = "";
         public virtual string text { get => content; set => content = value ?? ""; }
         public FontStyle fontStyle { get; set; }
-        public Font font { get; set; }
-        public int fontSize { get; set; } = 14;
     }
 
     public class Image : MaskableGraphic
     {
         public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1;
     }
 
     public class Selectable : UIBehaviour
     {
         static Selectable selected;
-        public bool interactable { get; set; } = true;
         internal bool IsSelected => selected == this;
         public virtual void Select()
         {
             selected = this;
             EventSystem.current?.SetSelectedGameObject(gameObject);
         }
-        protected bool Usable => interactable && enabled && gameObject.activeInHierarchy;
+        protected bool Usable => enabled && gameObject.activeInHierarchy;
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -95,7 +91,6 @@ namespace UnityEngine.UI
         public Direction direction { get; set; }
         float current;
         public float value { get => current; set => current = Mathf.Clamp01(value); }
-        public float size { get; set; } = 0.2f;
     }
 
     public class InputField : Selectable, IPointerClickHandler
@@ -116,20 +111,13 @@ namespace UnityEngine.UI
         public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
         public RectTransform content { get; set; }
         public bool vertical { get; set; } = true;
-        public bool horizontal { get; set; } = true;
         public MovementType movementType { get; set; } = MovementType.Elastic;
-        public Scrollbar verticalScrollbar { get; set; }
         Vector2 position;
         public Vector2 normalizedPosition
         {
             get => position;
-            set
-            {
-                position = new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y));
-                if (verticalScrollbar != null) verticalScrollbar.value = position.y;
-            }
+            set => position = new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y));
         }
-        public float verticalNormalizedPosition { get => position.y; set => normalizedPosition = new Vector2(position.x, value); }
     }
 
     public abstract class LayoutGroup : UIBehaviour { }
@@ -154,6 +142,5 @@ namespace UnityEngine.UI
     public class LayoutElement : UIBehaviour
     {
         public virtual float preferredHeight { get; set; } = -1;
-        public virtual float preferredWidth { get; set; } = -1;
     }
 }
