@@ -94,13 +94,16 @@ namespace ModularClient.Example
 
         static bool Target(string name, TextWriter output, Action<GameObject> act)
         {
-            // By object name, else the control whose label shows that text.
-            var go = GameObject.Find(name) ?? UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.text == name)?.transform.parent?.gameObject;
+            var go = Find(name);
             if (go == null) output.WriteLine("no active object named '" + name + "'");
             else act(go);
             Host.Run(0.1f);
             return true;
         }
+
+        /// <summary>An active object by name, else the control whose label shows that text.</summary>
+        public static GameObject Find(string name) =>
+            GameObject.Find(name) ?? UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.text == name)?.transform.parent?.gameObject;
 
         static PointerEventData Pointer(GameObject go) =>
             new PointerEventData(EventSystem.current) { pointerEnter = go, pointerPress = go, position = go.transform.position };

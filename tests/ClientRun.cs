@@ -42,8 +42,7 @@ namespace ModularClient.Tests
 
         public bool Got(byte evt, string text = null) => Received.Any(p => p.evt == evt && (text == null || p.text == text));
 
-        public static GameObject Find(string name) =>
-            GameObject.Find(name) ?? UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().First(t => t.text == name).transform.parent.gameObject;
+        public static GameObject Find(string name) => Commands.Find(name) ?? throw new InvalidOperationException("no object " + name);
 
         public static void Click(string name) { Commands.Click(Find(name)); Host.Run(0.05f); }
 
