@@ -78,7 +78,7 @@ namespace ModularClient.Example
                     {
                         string[] t = (arg + " " + (words.Length > 2 ? words[2] : "")).Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
                         var controller = GameObject.Find("Controller (" + t[0] + ")");
-                        var target = t.Length > 1 ? GameObject.Find(t[1]) : null;
+                        var target = t.Length > 1 ? Labelled(t[1]) ?? GameObject.Find(t[1]) : null;
                         if (controller == null || target == null) output.WriteLine("no controller or target to aim at");
                         else controller.transform.LookAt(target.transform.position);
                         Host.Run(0.05f);
@@ -102,8 +102,11 @@ namespace ModularClient.Example
         }
 
         /// <summary>An active object by name, else the control whose label shows that text.</summary>
-        public static GameObject Find(string name) =>
-            GameObject.Find(name) ?? UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.text == name)?.transform.parent?.gameObject;
+        public static GameObject Find(string name) => GameObject.Find(name) ?? Labelled(name);
+
+        /// <summary>The control (an object taking pointer events) whose label shows that text.</summary>
+        static GameObject Labelled(string text) =>
+            UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.text == text && t.transform.parent?.GetComponent<IEventSystemHandler>() != null)?.transform.parent.gameObject;
 
         static PointerEventData Pointer(GameObject go) =>
             new PointerEventData(EventSystem.current) { pointerEnter = go, pointerPress = go, position = go.transform.position };
@@ -184,6 +187,13 @@ namespace ModularClient.Example
             foreach (var h in UnityEngine.Object.FindObjectsOfType<HighlightingSystem.Highlighter>().Where(h => h.flashing))
                 output.WriteLine($"  highlight: {h.name} flashing");
             foreach (var text in GUI.drawn.Where(d => d.Length > 0)) output.WriteLine("  overlay: " + text);
+            if (UnityEngine.XR.XRSettings.enabled)
+            {
+                foreach (var m in UnityEngine.Object.FindObjectsOfType<Valve.VR.SteamVR_RenderModel>())
+                    output.WriteLine($"  {m.transform.parent.name} model: sorting layer {m.GetComponent<Renderer>().sortingLayerName}");
+                foreach (var c in UnityEngine.Object.FindObjectOfType<telnotia.VRManager>()?.canvasList ?? new System.Collections.Generic.List<Canvas>())
+                    output.WriteLine($"  {c.name}: sorting order {c.sortingOrder}" + (c.gameObject.activeSelf ? "" : " (hidden)"));
+            }
             foreach (var a in UnityEngine.Object.FindObjectsOfType<AudioSource>())
                 output.WriteLine($"  sound: music {(a.isPlaying && a.clip != null ? a.clip.name : "-")}, effects [{string.Join(", ", a.oneShots.Select(o => o.clip.name))}]");
         }

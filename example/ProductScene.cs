@@ -62,12 +62,15 @@ namespace ModularClient.Example
             new GameObject("FPSDisplay").AddComponent<FPSDisplay>().showFramerate = settings.ShowFramerate;
             new GameObject("TestLoopCtrl").AddComponent<TestLoopCtrl>().target = units[0].obj;
 
-            var ui = GenericUI(cameraSetting);
-            VrRig(cameraSetting, new List<Canvas> { ui.GetComponent<Canvas>() });
+            var ui = GenericUI(cameraSetting).GetComponent<ModularGenericUI>();
+            VrRig(cameraSetting, new List<Canvas> { ui.GetComponent<Canvas>(), ui.textInfo.fullListCanvas, ui.detailPopupInfo.canvas });
         }
 
+        /// <summary>Where VR places the listed canvases in front of the user: the control bar, the full list, the detail popup.</summary>
         public const string CanvasLayout =
-            "{\"localPosition\":[{\"x\":0,\"y\":0,\"z\":2}],\"localRotation\":[{\"x\":0,\"y\":0,\"z\":0,\"w\":1}],\"localScale\":[{\"x\":0.002,\"y\":0.002,\"z\":0.002}]}";
+            "{\"localPosition\":[{\"x\":0,\"y\":0,\"z\":2},{\"x\":0,\"y\":0,\"z\":1.9},{\"x\":0,\"y\":0,\"z\":1.8}]," +
+            "\"localRotation\":[{\"x\":0,\"y\":0,\"z\":0,\"w\":1},{\"x\":0,\"y\":0,\"z\":0,\"w\":1},{\"x\":0,\"y\":0,\"z\":0,\"w\":1}]," +
+            "\"localScale\":[{\"x\":0.002,\"y\":0.002,\"z\":0.002},{\"x\":0.002,\"y\":0.002,\"z\":0.002},{\"x\":0.002,\"y\":0.002,\"z\":0.002}]}";
 
         /// <summary>The VR rig (used when "use VR" is on and a known headset is present) and VRManager choosing it:
         /// [SteamVR], [CameraRig] with the UI camera and two laser controllers with their cursors and
@@ -348,7 +351,9 @@ namespace ModularClient.Example
             info.fullListScrollableList = fullList;
             var fullScroll = Ui("FullListScroll", fullCanvas.transform);
             fullList.rcScroll = fullScroll.AddComponent<ScrollRect>();
-            fullList.verticalLayoutGroup = Ui("Content", fullScroll.transform).AddComponent<VerticalLayoutGroup>();
+            var viewport = Ui("Viewport", fullScroll.transform);
+            viewport.transform.localPosition = new Vector3(0, 60, 0); // the view's top: the content starts there
+            fullList.verticalLayoutGroup = Ui("Content", viewport.transform).AddComponent<VerticalLayoutGroup>();
             fullList.rcScroll.content = (RectTransform)fullList.verticalLayoutGroup.transform;
             Relay(fullScroll, "onPointerDown", ui, "OnPointerDownScrollRect");
             ((RectTransform)fullScroll.transform).sizeDelta = new Vector2(300, 120);

@@ -312,7 +312,7 @@ namespace telnotia
                 {
                     inputElements[v.fingerId].Pressed(v.position);
                 }
-                else if (v.phase == TouchPhase.Moved)
+                else if (v.phase == TouchPhase.Moved || v.phase == TouchPhase.Stationary)
                 {
                     inputElements[v.fingerId].UpdateDelta(v.position);
                 }

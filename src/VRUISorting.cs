@@ -30,6 +30,7 @@ namespace telnotia
                                 Canvas canvasTemp = canvasList[i];
                                 canvasList[i] = canvasList[j];
                                 canvasList[j] = canvasTemp;
+                                src = dst;
                             }
                         }
                     }

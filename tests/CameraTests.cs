@@ -93,6 +93,8 @@ namespace ModularClient.Tests
             Input.SetTouch(0, new Vector2(100, 100), TouchPhase.Began); Frames(1);
             Input.SetTouch(0, new Vector2(110, 100), TouchPhase.Moved); Frames(1);
             Assert.Equal(yaw + 10 * orbit.rotSpeed, orbit.orbitAngle.x, 2);
+            Frames(3); // the finger rests: no more turning
+            Assert.Equal(yaw + 10 * orbit.rotSpeed, orbit.orbitAngle.x, 2);
             Input.SetTouch(0, new Vector2(110, 100), TouchPhase.Ended); Frames(1);
 
             float distance = orbit.distance;

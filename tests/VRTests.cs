@@ -112,6 +112,19 @@ namespace ModularClient.Tests
         }
 
         [Fact]
+        public void The_laser_picks_a_full_list_entry_and_the_flow_jumps_to_it()
+        {
+            Open(true, "VIVE");
+            Aim("CommandButton"); Trigger(true); Trigger(false);
+            Aim("FullListButton"); Trigger(true); Trigger(false);
+            Frames(2);
+            var entry = UnityEngine.Object.FindObjectsOfType<FullListElement>()[1];
+            Right.transform.LookAt(entry.transform.position); Frames(1);
+            Trigger(true); Trigger(false);
+            Assert.Equal("Impeller", UnityEngine.Object.FindObjectOfType<ModularGenericUI>().textInfo.unitnameUI.text);
+        }
+
+        [Fact]
         public void A_scroll_view_moves_with_the_laser_and_settles_back()
         {
             Open(true, "VIVE");
@@ -135,15 +148,17 @@ namespace ModularClient.Tests
         {
             Open(true, "VIVE");
             var vr = UnityEngine.Object.FindObjectOfType<VRManager>();
-            var near = SceneKit.Ui("NearCanvas", GameObject.Find("UICamera").transform).AddComponent<Canvas>();
-            near.transform.localPosition = new Vector3(0, 0, 1);
-            vr.canvasList.Add(near);
+            Assert.Equal(new[] { "ControlCanvas", "FullListCanvas", "DetailCanvas" }, vr.canvasList.Select(c => c.name));
+            vr.canvasList.Add(SceneKit.Ui("NearCanvas", GameObject.Find("UICamera").transform).AddComponent<Canvas>());
+            var canvases = vr.canvasList.ToArray();
+            float[] distances = { 1, 3, 2, 4 };
+            for (int i = 0; i < canvases.Length; i++)
+            {
+                canvases[i].gameObject.SetActive(true);
+                canvases[i].transform.localPosition = new Vector3(0, 0, distances[i]);
+            }
             Frames(1);
-            Assert.Equal(1, near.sortingOrder);
-            Assert.Equal(0, GameObject.Find("ControlCanvas").GetComponent<Canvas>().sortingOrder);
-            near.transform.localPosition = new Vector3(0, 0, 3);
-            Frames(1);
-            Assert.Equal(0, near.sortingOrder);
+            Assert.Equal(new[] { 3, 1, 2, 0 }, canvases.Select(c => c.sortingOrder));
         }
 
         [Fact]
@@ -151,9 +166,6 @@ namespace ModularClient.Tests
         {
             Open(true, "VIVE");
             var model = Right.transform.GetChild(0);
-            Frames(2);
-            Assert.Equal(0, model.GetChild(0).gameObject.layer);
-            model.GetComponent<SteamVR_RenderModel>().initializedAttachPoints = true;
             Frames(1);
             Assert.Equal("Controller", model.GetComponent<MeshRenderer>().sortingLayerName);
             Assert.Equal(5, model.GetChild(0).gameObject.layer);

@@ -72,5 +72,10 @@ namespace Valve.VR
     }
 
     public class SteamVR_Behaviour_Pose : MonoBehaviour { public SteamVR_Input_Sources inputSource; }
-    public class SteamVR_RenderModel : MonoBehaviour { public bool initializedAttachPoints; }
+    /// <summary>The controller's model: loaded (attach points ready) in the first frame its controller is active.</summary>
+    public class SteamVR_RenderModel : MonoBehaviour
+    {
+        public bool initializedAttachPoints;
+        void Update() => initializedAttachPoints = true;
+    }
 }

@@ -283,13 +283,32 @@ namespace UnityEngine
 
     public sealed class RectTransformUtility
     {
-        /// <summary>World position to screen pixels: a plain orthographic view, one world unit a pixel.</summary>
-        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => new Vector2(worldPoint.x, worldPoint.y);
+        /// <summary>World position to screen pixels. With no camera, a plain orthographic view, one world unit a pixel;
+        /// through a camera, a 60 degree perspective view from its position onto the screen.</summary>
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
+        {
+            if (cam == null) return new Vector2(worldPoint.x, worldPoint.y);
+            Vector3 v = Quaternion.Inverse(cam.transform.rotation) * (worldPoint - cam.transform.position);
+            return new Vector2(Screen.width / 2f + v.x / v.z * Focal, Screen.height / 2f + v.y / v.z * Focal);
+        }
+
+        /// <summary>With a camera, the screen point is taken through it onto the rectangle's plane.</summary>
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
-            Vector3 local = rect.InverseTransformPoint(screenPoint);
+            Vector3 point = screenPoint;
+            if (cam != null)
+            {
+                Vector3 origin = cam.transform.position, normal = rect.rotation * Vector3.forward;
+                Vector3 ray = cam.transform.rotation * new Vector3((screenPoint.x - Screen.width / 2f) / Focal, (screenPoint.y - Screen.height / 2f) / Focal, 1);
+                float along = Vector3.Dot(ray, normal);
+                if (Math.Abs(along) < 1e-6f) return false;
+                point = origin + ray * (Vector3.Dot(rect.position - origin, normal) / along);
+            }
+            Vector3 local = rect.InverseTransformPoint(point);
             return rect.rect.Contains(new Vector2(local.x, local.y));
         }
+
+        static float Focal => Screen.height / 2f / (float)Math.Tan(30 * Mathf.Deg2Rad);
     }
 
     public class GUIStyleState { public Color textColor { get; set; } }
