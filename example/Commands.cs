@@ -111,11 +111,23 @@ namespace ModularClient.Example
         static PointerEventData Pointer(GameObject go) =>
             new PointerEventData(EventSystem.current) { pointerEnter = go, pointerPress = go, position = go.transform.position };
 
+        /// <summary>The object the pointer rests on since a hover command.</summary>
+        static GameObject hovered;
+
+        /// <summary>The pointer goes to the object: it leaves the one it rested on, if another; true if it was already there.</summary>
+        static bool PointTo(GameObject go)
+        {
+            bool there = hovered == go;
+            if (!there && hovered != null) ExecuteEvents.Execute(hovered, Pointer(hovered), ExecuteEvents.pointerExitHandler);
+            hovered = null;
+            return there;
+        }
+
         /// <summary>Pointer enter, down, up, click and exit, as the event system delivers them.</summary>
         public static void Click(GameObject go)
         {
             var e = Pointer(go);
-            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerEnterHandler);
+            if (!PointTo(go)) ExecuteEvents.Execute(go, e, ExecuteEvents.pointerEnterHandler);
             ExecuteEvents.Execute(go, e, ExecuteEvents.pointerDownHandler);
             ExecuteEvents.Execute(go, e, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.Execute(go, e, ExecuteEvents.pointerClickHandler);
@@ -135,17 +147,18 @@ namespace ModularClient.Example
             }
         }
 
-        /// <summary>Moves a slider to the value through pointer down, begin drag, drag, end drag and up.</summary>
+        /// <summary>Moves a slider or scrollbar to the value through pointer down, begin drag, drag, end drag and up.</summary>
         public static void Drag(GameObject go, float value)
         {
             var e = Pointer(go);
             e.pointerDrag = go;
-            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerEnterHandler);
+            if (!PointTo(go)) ExecuteEvents.Execute(go, e, ExecuteEvents.pointerEnterHandler);
             ExecuteEvents.Execute(go, e, ExecuteEvents.pointerDownHandler);
             Engine.Step(Host.FrameSeconds);
             e.dragging = true;
             ExecuteEvents.Execute(go, e, ExecuteEvents.beginDragHandler);
-            go.GetComponent<Slider>().value = value;
+            if (go.GetComponent<Slider>() is Slider slider) slider.value = value;
+            else go.GetComponent<Scrollbar>().value = value;
             ExecuteEvents.Execute(go, e, ExecuteEvents.dragHandler);
             Engine.Step(Host.FrameSeconds);
             ExecuteEvents.Execute(go, e, ExecuteEvents.endDragHandler);
@@ -154,11 +167,11 @@ namespace ModularClient.Example
             ExecuteEvents.Execute(go, e, ExecuteEvents.pointerExitHandler);
         }
 
+        /// <summary>Pointer enter; the pointer rests there until a pointer command goes elsewhere.</summary>
         public static void Hover(GameObject go)
         {
-            var e = Pointer(go);
-            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerEnterHandler);
-            ExecuteEvents.Execute(go, e, ExecuteEvents.pointerExitHandler);
+            if (!PointTo(go)) ExecuteEvents.Execute(go, Pointer(go), ExecuteEvents.pointerEnterHandler);
+            hovered = go;
         }
 
         /// <summary>Presses the keys together for one frame, then releases them.</summary>
@@ -182,10 +195,15 @@ namespace ModularClient.Example
                 output.WriteLine($"  {t.name}: " + (t.isOn ? "on" : "off"));
             foreach (var s in UnityEngine.Object.FindObjectsOfType<Slider>())
                 output.WriteLine($"  {s.name}: {s.value.ToString(CultureInfo.InvariantCulture)} / {s.maxValue.ToString(CultureInfo.InvariantCulture)}");
-            foreach (var i in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.sprite != null))
+            foreach (var s in UnityEngine.Object.FindObjectsOfType<Scrollbar>())
+                output.WriteLine($"  {s.name}: {s.value.ToString(CultureInfo.InvariantCulture)}");
+            foreach (var i in UnityEngine.Object.FindObjectsOfType<Image>().Where(i => i.sprite != null && i.enabled))
                 output.WriteLine($"  {i.name}: image {i.sprite.name} {i.sprite.rect.width}x{i.sprite.rect.height}");
             foreach (var h in UnityEngine.Object.FindObjectsOfType<HighlightingSystem.Highlighter>().Where(h => h.flashing))
                 output.WriteLine($"  highlight: {h.name} flashing");
+            if (hovered != null) output.WriteLine($"  pointer over: {hovered.name} (scale {hovered.transform.localScale.x.ToString(CultureInfo.InvariantCulture)})");
+            var marks = UnityEngine.Object.FindObjectsOfType<telnotia.SliderRuler>();
+            if (marks.Length > 0) output.WriteLine("  ruler: " + string.Join(" ", marks.Select(m => m.transform.localScale.x > 1 ? "[|]" : "|")));
             foreach (var text in GUI.drawn.Where(d => d.Length > 0)) output.WriteLine("  overlay: " + text);
             if (UnityEngine.XR.XRSettings.enabled)
             {

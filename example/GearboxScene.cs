@@ -1,5 +1,5 @@
 // Builder of the second sample product's scene, under the older HUD (ModularCommonUI): titles,
-// play / option buttons, progress bar, options panel with its five toggles, unit slots and the
+// play / option buttons with their hover labels (ButtonEvent, language pack), progress bar, options panel with its five toggles, unit slots and the
 // detail popup, both flows with the UISettings, ActionEnd and DetailPopupRemove nodes.
 using System.Collections.Generic;
 using System.Linq;
@@ -18,8 +18,12 @@ namespace ModularClient.Example
         {
             Sounds(new[] { ("bgm", 60f) }, ("click", 0.3f));
 
+            var language = new GameObject("LanguagePack").AddComponent<LanguagePack>();
+            language.use = true;
+            language.csvAsset = new TextAsset("hud_play,Play or pause the training\nhud_options,Training options\n") { name = "GearboxLanguage" };
+
             var viewpoints = new TextAsset(ProductScene.Viewpoints) { name = "GearboxViewpoints" };
-            var cameraSetting = ProductScene.Cameras(viewpoints);
+            var cameraSetting = ProductScene.Cameras(viewpoints, settings.FreeCamera);
             var units = ProductScene.Model("GearboxModel", ("Housing", "Housing", 1), ("Gears", "Gear set", 2), ("Output", "Output shaft", 0));
 
             var holder = new GameObject("DataHolder").AddComponent<DataHolder>();
@@ -80,6 +84,12 @@ namespace ModularClient.Example
             foreach (var flow in new[] { "Disassemble", "Assemble" })
                 Button("Start" + flow + "Button", main.transform).onClick.AddPersistentListener(hud, "StartFlow", flow);
             Label("Label", hud.optionButton.transform, "Options");
+            foreach (var (button, key) in new[] { (hud.pauseButton, "hud_play"), (hud.optionButton, "hud_options") })
+            {
+                var hover = button.gameObject.AddComponent<ButtonEvent>();
+                hover.textUI = Label("Tooltip", button.transform);
+                hover.text = key;
+            }
 
             var option = Ui("OptionPanel", canvas.transform);
             var assemble = Button("AssembleToggle", option.transform, hud, "OnClickAssembleToggle");

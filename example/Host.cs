@@ -18,6 +18,10 @@ namespace ModularClient.Example
         public string VrModel = "";
         /// <summary>The product scene's FPSDisplay.showFramerate, as set in its inspector.</summary>
         public bool ShowFramerate;
+        /// <summary>The product scenes' CameraCommon.useFreeCamera, as set in their inspector.</summary>
+        public bool FreeCamera;
+        /// <summary>The login scene's LogControl.useLog.</summary>
+        public bool UseLog = true;
         /// <summary>The folder the program runs from: the account file and PlayerPrefs go here.</summary>
         public string Home = Path.Combine(Path.GetTempPath(), "ModularClient");
         /// <summary>The stand-in servers' data folder.</summary>
@@ -28,10 +32,14 @@ namespace ModularClient.Example
     {
         public const float FrameSeconds = 1f / 60;
 
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        static double lastFrame;
+
         /// <summary>Sets up the engine for a new run and loads the login scene.</summary>
         public static void Start(HostSettings settings)
         {
             Engine.Reset();
+            lastFrame = clock.Elapsed.TotalSeconds;
             Application.dataPath = Path.Combine(settings.Home, "ModularClient_Data");
             Application.persistentDataPath = Path.Combine(settings.Home, "persistent");
             Application.streamingAssetsPath = Path.Combine(settings.DataDir, "files", "products");
@@ -50,15 +58,23 @@ namespace ModularClient.Example
             Engine.LoadSceneNow(LoginScene.Name);
         }
 
+        /// <summary>Runs one frame, handed the real time since the previous one (at most 1/3 s, as Unity's Time.maximumDeltaTime).</summary>
+        public static void Frame()
+        {
+            double now = clock.Elapsed.TotalSeconds;
+            Engine.Step((float)Math.Min(now - lastFrame, 1.0 / 3));
+            lastFrame = now;
+        }
+
         /// <summary>Runs frames for the given real time, or until Application.Quit.</summary>
         public static void Run(float seconds)
         {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
+            double end = clock.Elapsed.TotalSeconds + seconds;
             do
             {
-                Engine.Step(FrameSeconds);
+                Frame();
                 Thread.Sleep((int)(FrameSeconds * 1000));
-            } while (clock.Elapsed.TotalSeconds < seconds && !Engine.QuitRequested);
+            } while (clock.Elapsed.TotalSeconds < end && !Engine.QuitRequested);
         }
 
         /// <summary>Runs frames until the condition holds; false if it didn't within the time.</summary>

@@ -20,7 +20,7 @@ namespace ModularClient.Example
             server.serverPort = settings.MenuPort;
 
             new GameObject("TC6").AddComponent<ModularTC6>();
-            new GameObject("LogControl").AddComponent<LogControl>().useLog = true;
+            new GameObject("LogControl").AddComponent<LogControl>().useLog = settings.UseLog;
 
             Sounds(new[] { ("intro", 30f), ("bgm", 60f) }, ("hover", 0.2f), ("click", 0.3f), ("ruler_snap", 0.2f), ("alarm", 1.0f));
 

@@ -44,8 +44,8 @@ namespace ModularClient.Example
             language.csvAsset = new TextAsset(Language) { name = "PumpLanguage" };
 
             var viewpoints = new TextAsset(Viewpoints) { name = "PumpViewpoints" };
-            var cameraSetting = Cameras(viewpoints);
-            var units = Model("PumpModel", ("Cover", "ID_COVER", 2), ("Impeller", "ID_IMPELLER", 1), ("Shaft", "ID_SHAFT", 0));
+            var cameraSetting = Cameras(viewpoints, settings.FreeCamera);
+            var units = Model("PumpModel", ("Cover", "ID_COVER", 2), ("Impeller", "ID_IMPELLER", 1), ("Shaft", "ID_SHAFT", 1));
 
             var holder = new GameObject("DataHolder").AddComponent<DataHolder>();
             var graph = new FlowGraph(holder);
@@ -131,14 +131,14 @@ namespace ModularClient.Example
         }
 
         /// <summary>The main camera and the CameraSetting object with its camera controllers and viewpoints.</summary>
-        public static GameObject Cameras(TextAsset viewpoints)
+        public static GameObject Cameras(TextAsset viewpoints, bool freeCamera)
         {
             var main = new GameObject("Main Camera") { tag = "MainCamera" };
             main.AddComponent<Camera>();
             main.transform.position = new Vector3(0, 3, -10);
 
             var setting = new GameObject("CameraSetting");
-            setting.AddComponent<CameraCommon>();
+            setting.AddComponent<CameraCommon>().useFreeCamera = freeCamera;
             setting.AddComponent<FreeCameraController>();
             var orbit = setting.AddComponent<OrbitalCameraController>();
             orbit.zoomCurve = AnimationCurve.Linear(0, 0, 1, 1);
@@ -382,7 +382,9 @@ namespace ModularClient.Example
             detail.scrollbar = Ui("DetailScrollbar", detailCanvas.transform).AddComponent<Scrollbar>();
             detail.scrollbar.value = 1; // at the top
             detail.scrollbar.direction = Scrollbar.Direction.BottomToTop;
+            detail.scrollbar.onValueChanged.AddPersistentListener(ui, "OnDetailScrollValueChanged");
             detail.detailContinued = Ui("DetailContinued", detailCanvas.transform).AddComponent<Image>();
+            detail.detailContinued.sprite = Sprite("DetailContinued", 32, 32);
             Button("DetailCloseButton", detailCanvas.transform, ui, "OnClickDetail");
             var slot = Ui("DetailSlot");
             slot.AddComponent<Image>();

@@ -1,4 +1,4 @@
-// The start: dotnet run --project example -- [--offline] [--home DIR] [--vr-model NAME] [--fps] [--menu-port N] [--http-port N]
+// The start: dotnet run --project example -- [--offline] [--home DIR] [--vr-model NAME] [--fps] [--free-camera] [--no-log] [--menu-port N] [--http-port N]
 // Starts the stand-in servers on 127.0.0.1, then the client at its login scene, and reads the
 // user's commands from standard input while frames run.
 using System;
@@ -23,6 +23,8 @@ namespace ModularClient.Example
                     case "--home": settings.Home = args[++i]; break;
                     case "--vr-model": settings.VrModel = args[++i]; break;
                     case "--fps": settings.ShowFramerate = true; break;
+                    case "--free-camera": settings.FreeCamera = true; break;
+                    case "--no-log": settings.UseLog = false; break;
                     case "--menu-port": menuPort = int.Parse(args[++i]); break;
                     case "--http-port": httpPort = int.Parse(args[++i]); break;
                 }

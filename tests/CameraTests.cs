@@ -17,8 +17,8 @@ namespace ModularClient.Tests
         void Open(bool endIntro = true, bool freeCamera = false)
         {
             run = new ClientRun();
-            Engine.RegisterScene("FreePump", () => { ProductScene.Build(run.Settings); GameObject.Find("CameraSetting").GetComponent<CameraCommon>().useFreeCamera = true; });
-            Engine.LoadSceneNow(freeCamera ? "FreePump" : ProductScene.Pump);
+            run.Settings.FreeCamera = freeCamera;
+            Engine.LoadSceneNow(ProductScene.Pump);
             Frames(3);
             orbit = GameObject.Find("CameraSetting").GetComponent<OrbitalCameraController>();
             cam = Camera.main.transform;

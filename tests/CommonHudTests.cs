@@ -46,6 +46,19 @@ namespace ModularClient.Tests
         }
 
         [Fact]
+        public void Hovering_a_button_scales_it_and_shows_its_translated_label_until_the_pointer_leaves()
+        {
+            Open();
+            var play = GameObject.Find("PlayButton");
+            Commands.Hover(play);
+            Assert.Equal(1.1f, play.transform.localScale.x, 3);
+            Assert.Equal("Play or pause the training", GameObject.Find("Tooltip").GetComponent<Text>().text);
+            Commands.Hover(GameObject.Find("OptionButton"));
+            Assert.Equal(1f, play.transform.localScale.x, 3);
+            Assert.Equal("OptionButton", GameObject.Find("Tooltip").transform.parent.name); // Play's label hidden
+        }
+
+        [Fact]
         public void Options_open_and_close_and_the_five_toggles_survive_a_restart()
         {
             Open();

@@ -19,9 +19,10 @@ namespace ModularClient.Tests
         [Fact]
         public void Logging_off_silences_Debug_after_its_notice()
         {
-            Support.NewRun();
+            run = new ClientRun();
+            run.Settings.UseLog = false;
             using var log = new Support.Capture();
-            Support.Scene("Quiet", () => new GameObject("LogControl").AddComponent<LogControl>().useLog = false);
+            run.Start();
             Debug.Log("hidden message");
             Debug.LogError("hidden error");
             Assert.Contains("Unity Logger : Disable", log.Text);

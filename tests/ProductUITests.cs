@@ -180,12 +180,13 @@ namespace ModularClient.Tests
         {
             Open();
             var slider = GameObject.Find("Slider");
-            ExecuteEvents.Execute(slider, new PointerEventData(null), ExecuteEvents.pointerEnterHandler);
+            Commands.Hover(slider);
+            Host.Run(0.1f);
             var marks = UnityEngine.Object.FindObjectsOfType<SliderRuler>();
             Assert.Equal(4, marks.Length); // 3 units
             Assert.Equal(3f, marks[0].transform.localScale.x);
             Assert.Equal(1f, marks[1].transform.localScale.x);
-            ExecuteEvents.Execute(slider, new PointerEventData(null), ExecuteEvents.pointerExitHandler);
+            Commands.Hover(GameObject.Find("ControlButton")); // the pointer leaves the slider
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<SliderRuler>());
         }
 
@@ -201,6 +202,9 @@ namespace ModularClient.Tests
             Assert.False(GameObject.Find("CameraSetting").GetComponent<OrbitalCameraController>().Interactable);
             Host.Run(0.4f);
             Assert.True(GameObject.Find("DetailContinued").GetComponent<Image>().color.a < 1f); // the scroll marker pulses
+            Commands.Drag(GameObject.Find("DetailScrollbar"), 0.4f);
+            Host.Run(0.1f);
+            Assert.False(GameObject.Find("DetailContinued").GetComponent<Image>().enabled); // scrolled: marker gone
             ClientRun.Click("DetailButton"); // open: closes it and plays on
             Assert.False(Shown("DetailCanvas"));
             Assert.Equal(1f, Time.timeScale);

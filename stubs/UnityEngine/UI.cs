@@ -88,9 +88,15 @@ namespace UnityEngine.UI
     public class Scrollbar : Selectable
     {
         public enum Direction { LeftToRight = 0, RightToLeft = 1, BottomToTop = 2, TopToBottom = 3 }
+        public class ScrollEvent : UnityEvent<float> { }
+        public ScrollEvent onValueChanged = new ScrollEvent();
         public Direction direction { get; set; }
         float current;
-        public float value { get => current; set => current = Mathf.Clamp01(value); }
+        public float value
+        {
+            get => current;
+            set { float v = Mathf.Clamp01(value); if (v == current) return; current = v; onValueChanged.Invoke(v); }
+        }
     }
 
     public class InputField : Selectable, IPointerClickHandler
