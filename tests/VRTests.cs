@@ -112,20 +112,7 @@ namespace ModularClient.Tests
         }
 
         [Fact]
-        public void The_laser_picks_a_full_list_entry_and_the_flow_jumps_to_it()
-        {
-            Open(true, "VIVE");
-            Aim("CommandButton"); Trigger(true); Trigger(false);
-            Aim("FullListButton"); Trigger(true); Trigger(false);
-            Frames(2);
-            var entry = UnityEngine.Object.FindObjectsOfType<FullListElement>()[1];
-            Right.transform.LookAt(entry.transform.position); Frames(1);
-            Trigger(true); Trigger(false);
-            Assert.Equal("Impeller", UnityEngine.Object.FindObjectOfType<ModularGenericUI>().textInfo.unitnameUI.text);
-        }
-
-        [Fact]
-        public void A_scroll_view_moves_with_the_laser_and_settles_back()
+        public void A_scroll_view_moves_with_the_laser_settles_back_and_the_entry_under_it_is_picked()
         {
             Open(true, "VIVE");
             Aim("CommandButton"); Trigger(true); Trigger(false);
@@ -141,6 +128,11 @@ namespace ModularClient.Tests
             Trigger(false);
             Host.Run(2f);
             Assert.Equal(60f, content.localPosition.y, 0); // settled back at the last row
+
+            // The entry under the laser is picked and the flow jumps to it.
+            Right.transform.LookAt(UnityEngine.Object.FindObjectsOfType<FullListElement>()[1].transform.position); Frames(1);
+            Trigger(true); Trigger(false);
+            Assert.Equal("Impeller", UnityEngine.Object.FindObjectOfType<ModularGenericUI>().textInfo.unitnameUI.text);
         }
 
         [Fact]
