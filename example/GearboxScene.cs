@@ -1,6 +1,7 @@
 // Builder of the second sample product's scene, under the older HUD (ModularCommonUI): titles,
-// play / option buttons with their hover labels (ButtonEvent, language pack), progress bar, options panel with its five toggles, unit slots and the
-// detail popup, both flows with the UISettings, ActionEnd and DetailPopupRemove nodes.
+// play / option buttons with their hover labels (ButtonEvent, language pack), progress bar,
+// options panel with its five toggles, unit slots and the detail popup, both flows with the
+// UISettings, ActionEnd and DetailPopupRemove nodes.
 using System.Collections.Generic;
 using System.Linq;
 using telnotia;
@@ -18,9 +19,7 @@ namespace ModularClient.Example
         {
             Sounds(new[] { ("bgm", 60f) }, ("click", 0.3f));
 
-            var language = new GameObject("LanguagePack").AddComponent<LanguagePack>();
-            language.use = true;
-            language.csvAsset = new TextAsset("hud_play,Play or pause the training\nhud_options,Training options\n") { name = "GearboxLanguage" };
+            Language("GearboxLanguage", "hud_play,Play or pause the training\nhud_options,Training options\n");
 
             var viewpoints = new TextAsset(ProductScene.Viewpoints) { name = "GearboxViewpoints" };
             var cameraSetting = ProductScene.Cameras(viewpoints, settings.FreeCamera);

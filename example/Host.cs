@@ -59,7 +59,7 @@ namespace ModularClient.Example
         }
 
         /// <summary>Runs one frame, handed the real time since the previous one (at most 1/3 s, as Unity's Time.maximumDeltaTime).</summary>
-        public static void Frame()
+        static void Frame()
         {
             double now = clock.Elapsed.TotalSeconds;
             Engine.Step((float)Math.Min(now - lastFrame, 1.0 / 3));

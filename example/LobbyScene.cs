@@ -17,9 +17,7 @@ namespace ModularClient.Example
         {
             Sounds(new[] { ("intro", 30f) }, ("hover", 0.2f), ("click", 0.3f), ("alarm", 1.0f));
 
-            var language = new GameObject("LanguagePack").AddComponent<LanguagePack>();
-            language.use = true;
-            language.csvAsset = new TextAsset("lobby_start,Start training\nlobby_exit,Exit program\n") { name = "Lobby" };
+            Language("Lobby", "lobby_start,Start training\nlobby_exit,Exit program\n");
 
             var canvas = Ui("LobbyCanvas");
             canvas.AddComponent<Canvas>();

@@ -39,9 +39,7 @@ namespace ModularClient.Example
         {
             Sounds(new[] { ("bgm", 60f) }, ("hover", 0.2f), ("click", 0.3f), ("ruler_snap", 0.2f), ("alarm", 1.0f));
 
-            var language = new GameObject("LanguagePack").AddComponent<LanguagePack>();
-            language.use = true;
-            language.csvAsset = new TextAsset(Language) { name = "PumpLanguage" };
+            SceneKit.Language("PumpLanguage", Language);
 
             var viewpoints = new TextAsset(Viewpoints) { name = "PumpViewpoints" };
             var cameraSetting = Cameras(viewpoints, settings.FreeCamera);

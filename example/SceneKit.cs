@@ -93,6 +93,14 @@ namespace ModularClient.Example
             return bucket;
         }
 
+        /// <summary>The scene's LanguagePack, switched on, reading the given CSV text.</summary>
+        public static void Language(string name, string csv)
+        {
+            var language = new GameObject("LanguagePack").AddComponent<LanguagePack>();
+            language.use = true;
+            language.csvAsset = new TextAsset(csv) { name = name };
+        }
+
         /// <summary>Hover feedback on a control: UIHoverEvent driven through the PointerEvent relay.</summary>
         public static UIHoverEvent HoverFeedback(GameObject go)
         {
