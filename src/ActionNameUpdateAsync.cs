@@ -81,9 +81,10 @@ namespace telnotia
 
             for (int ii = 0; ii < actionNames.Length; ii++)
             {
-                if (actionNames[ii].Length != 0 && timelines[ii].Length != 0)
+                bool valid = actionNames[ii].Length != 0 && timelines[ii].Length != 0;
+                if (valid || ii == max)
                 {
-                    var coroutine = StartCoroutine(UpdateActionName(delays[ii], actionNames[ii], ii == max));
+                    var coroutine = StartCoroutine(UpdateActionName(delays[ii], valid ? actionNames[ii] : null, ii == max));
                     coroutines.Add(coroutine);
                 }
             }            
@@ -96,7 +97,7 @@ namespace telnotia
         {
             yield return new WaitForSeconds(delay);
 
-            if (onActionNameUpdateAsync != null)
+            if (actionName != null && onActionNameUpdateAsync != null)
             {
                 onActionNameUpdateAsync(actionName);
             }

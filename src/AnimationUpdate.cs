@@ -64,6 +64,7 @@ namespace telnotia
         public override void FastProcess()
         {
             StopAllCoroutines();
+            if (target == null) return;
 
             Animation anim = target.GetComponent<Animation>();
             if (anim != null && aniClip.events.Length != 0)
@@ -80,6 +81,7 @@ namespace telnotia
                     }
                 }
             }
+            if (anim == null) return;
 
             if (reverseAnimation)
             {
@@ -129,7 +131,7 @@ namespace telnotia
                 anim.Play(aniClip.name);
             }
 
-            while (true)
+            while (anim != null)
             {
                 if (!anim.isPlaying)
                 {

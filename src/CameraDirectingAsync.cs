@@ -78,9 +78,10 @@ namespace telnotia
 
             for (int ii = 0; ii < orbitals.Length; ii++)
             {
-                if (orbitals[ii].Length != 0 && timelines[ii].Length != 0)
+                bool valid = orbitals[ii].Length != 0 && timelines[ii].Length != 0;
+                if (valid || ii == max)
                 {
-                    var coroutine = StartCoroutine(UpdateOrbital(delays[ii], orbitals[ii], ii == max));
+                    var coroutine = StartCoroutine(UpdateOrbital(delays[ii], valid ? orbitals[ii] : null, ii == max));
                     coroutines.Add(coroutine);
                 }
             }
@@ -99,7 +100,8 @@ namespace telnotia
         {
             yield return new WaitForSeconds(delay);
 
-            CameraSmooth.Instance.Start(jsonAsset.name, orbital, 0f);
+            if (orbital != null)
+                CameraSmooth.Instance.Start(jsonAsset.name, orbital, 0f);
 
             /// wait for smoothly ended
             while (true)

@@ -30,7 +30,7 @@ public class CameraSmooth : MonoBehaviour
         {
             if (setting.jsonAsset == null)
                 continue;
-            settings.Add(setting.jsonAsset.name, setting);
+            settings[setting.jsonAsset.name] = setting;
         }
 
         orbitalCamera = GetComponent<OrbitalCamera>();
@@ -104,7 +104,9 @@ public class CameraSmooth : MonoBehaviour
             orbitalCamera.offset.y = Mathf.Lerp(offsetY, orbital.offset.y, lerpVel);
 
 
-            i += lerpSpeed * Time.unscaledDeltaTime;
+            if (i >= 1f)
+                break;
+            i = Mathf.Clamp01(i + lerpSpeed * Time.unscaledDeltaTime);
             yield return null;
         }
         on = false;

@@ -1,6 +1,6 @@
 /*
- * Serializable font, size and style. Prepare asks the font to place characters in its texture with
- * them, and skips this when no font is set.
+ * Serializable font, size, style and the characters to render. Prepare asks the font to place those
+ * characters in its texture with that size and style, and skips this when no font is set.
  */
 using UnityEngine;
  namespace telnotia
@@ -11,12 +11,13 @@ using UnityEngine;
 		public Font font;
 		public int fontSize;
 		public FontStyle fontStyle;
+		public string characters = "";
 
 		public void Prepare()
 		{
 			if (font == null)
 				return;
-			font.RequestCharactersInTexture(font.ToString(), fontSize, fontStyle);
+			font.RequestCharactersInTexture(characters, fontSize, fontStyle);
 		}
 	}
 }

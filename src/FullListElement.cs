@@ -67,7 +67,7 @@ public class FullListElement : MonoBehaviour
 		if (FullListElement.selectedElement != null)
 		{
 			FullListElement.selectedElement.image.color = FullListElement.selectedElement.defaultColor;
-			FullListElement.selectedElement.textComponent.color = this.defaultTextColor;
+			FullListElement.selectedElement.textComponent.color = FullListElement.selectedElement.defaultTextColor;
 			FullListElement.selectedElement.textComponent.fontStyle = FontStyle.Normal;
 			FullListElement.selectedElement.isSelected = false;
 			FullListElement.selectedElement = null;

@@ -84,14 +84,14 @@ namespace telnotia
             {
                 if (dir)
                 {
-                    if (currentScrollAmount < targetScrollAmount)
+                    if (currentScrollAmount < targetScrollAmount + 0.001f)
                     {
                         processing = false;
                     }
                 }
                 else
                 {
-                    if (currentScrollAmount > targetScrollAmount)
+                    if (currentScrollAmount > targetScrollAmount - 0.001f)
                     {
                         processing = false;
                     }

@@ -83,7 +83,7 @@ namespace telnotia
             int maxIndex = GetMaximumDelayOrder();
             for (int i = 0; i < hiddenObjects.Length; i++)
             {
-                if (hiddenObjects[i] == null) continue;
+                if (hiddenObjects[i] == null && i != maxIndex) continue;
                 Coroutine co = StartCoroutine(Hide(hiddenObjects[i], delays[i], i == maxIndex));
                 coroutines.Add(co);
             }

@@ -69,6 +69,7 @@ namespace telnotia
                 public override void FastProcess()
                 {
                         CancelInvoke();
+                        Hide();
                 }
 
                 #endregion

@@ -1,8 +1,8 @@
 /*
  * Flies the main camera in a circle around targetPos until the user presses a mouse button or a VR
  * trigger. It then hands the current pose to an OrbitalCamera on the parent, fires
- * onInterrupted(use, interrupted) and disables itself. The parent must carry a CameraCommon whose
- * mainCamera is the camera moved here.
+ * onInterrupted(use, interrupted) and disables itself; with use off it does the last two at once.
+ * The parent must carry a CameraCommon whose mainCamera is the camera moved here.
  */
 using UnityEngine;
 using UnityEngine.Events;
@@ -56,7 +56,8 @@ namespace telnotia
         {
             if (!use)
             {
-                this.enabled = true;
+                onInterrupted.Invoke(use, interrupted);
+                this.enabled = false;
                 return;
             }
 

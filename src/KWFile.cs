@@ -75,8 +75,9 @@ namespace telnotia
                     Debug.Log("Cant Find a_szFileName : " + a_szFileName + ", path : " + szPath);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+				Debug.LogError("Read Error : " + ex);
             }
 
             return null;
@@ -90,7 +91,8 @@ namespace telnotia
 
                 if (File.Exists(szPath))
                 {
-                    FileStream fileStream = new FileStream(szPath, FileMode.Open, FileAccess.Read);
+                    using (FileStream fileStream = new FileStream(szPath, FileMode.Open, FileAccess.Read))
+                    {
                     BinaryReader reader = new BinaryReader(fileStream);
 
                     string szResult = null;
@@ -99,14 +101,16 @@ namespace telnotia
                     reader.Close();
                     fileStream.Close();
                     return szResult;
+                    }
                 }
                 else
                 {
                     Debug.Log("Cant Find a_szFileName : " + a_szFileName + ", path : " + szPath);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+				Debug.LogError("Read Error : " + ex);
             }
 
             return null;

@@ -79,7 +79,7 @@ namespace telnotia
                 string key = columns[0].TrimStart(trimCharacters).TrimEnd(trimCharacters).Replace("\\", ""); ;
                 string value = columns[1].TrimStart(trimCharacters).TrimEnd(trimCharacters).Replace("\\", "");
 
-                dic.Add(key, value);
+                dic[key] = value;
             }
 
             return true;

@@ -91,10 +91,9 @@ namespace telnotia
 				
                 foreach (var data in Singleton<NetworkAPI>.Instance.GetContentsList())
                 {
-                    string[] imageUrlSplit = data.imageArr.Split(imageSepList, System.StringSplitOptions.None);
-
                     if (!string.IsNullOrEmpty(data.imageArr))
 					{
+						string[] imageUrlSplit = data.imageArr.Split(imageSepList, System.StringSplitOptions.None);
 						var productParam = new ProductList.ProductParam() 
 						{
 							Desc = data.name, 
@@ -124,7 +123,11 @@ namespace telnotia
 		void OnImageDownloadCompleted(string url, Texture2D resultTexture)
 		{
 			if (resultTexture == null)
+			{
+				// the lobby shows each product with its image, so one without it is left out
+				ProductList.ProductInfos.RemoveAll( x => x.RemoteImageUrl == url);
 				return;
+			}
 
 			var productParam = ProductList.ProductInfos.Find( x => x.RemoteImageUrl == url);
 				productParam.Texture = resultTexture;

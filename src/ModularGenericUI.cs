@@ -149,6 +149,24 @@ namespace telnotia
             ActionNameUpdateAsync.onActionNameUpdateAsync += OnActionNameUpdateAsync;
         }
 
+        void OnDestroy()
+        {
+            FlowStart.onUpdateProcessName -= OnUpdateProcessName;
+            UnitNameUpdate.onUpdateUnitName -= OnUpdateUnitName;
+            UnitNameUpdate.onRemoveUnitName -= OnRemoveUnitname;
+            UnitNameRemove.onRemoveUnitName -= OnRemoveUnitname;
+            ActionNameUpdate.onUpdateActionName -= OnUpdateActionName;
+            ActionNameUpdate.onRemoveActionName -= OnRemoveActionName;
+            ActionNameRemove.onRemoveActionName -= OnRemoveActionName;
+            ActionStart.onUpdateActionName -= OnUpdateActionName;
+            UnitStart.onUpdateSlider -= OnUpdateSlider;
+            UnitStart.onUpdateUnitName -= OnUpdateUnitName;
+            FlowEnd.onUpdateSliderCompleted -= OnUpdateSliderCompleted;
+            DetailPopupUpdate.onUpdateDetailPopup -= OnUpdateDetailPopup;
+            UIHoverEvent.onPlayHoverSound -= OnPlayHoverSound;
+            ActionNameUpdateAsync.onActionNameUpdateAsync -= OnActionNameUpdateAsync;
+        }
+
         void Update()
         {
             ProcessCommand();

@@ -122,9 +122,11 @@ namespace telnotia
 					break;
 			}
 
-			if( www.isNetworkError || www.isHttpError )
+			if( www.isNetworkError || www.isHttpError || tex.texture == null )
 			{
 				Debug.LogErrorFormat("RemoteImageDownloader.Download> Texture: {0}, Error: {1}, ", url, www.error);
+				if (onDownloadCompleted != null)
+					onDownloadCompleted(url, null);
 			}
 			else
 			{
@@ -134,6 +136,7 @@ namespace telnotia
 					onDownloadCompleted(url, tex.texture);
 				}
 			}
+			www.Dispose();
 
 		}
 	}
@@ -308,12 +311,15 @@ namespace telnotia
 			else
 			{
                 // 응답이 JSON 형태면 JsonData로 Parsing해서 callback을 호출 
-                JsonData jsonResult = JsonMapper.ToObject(uwr.downloadHandler.text);
+                JsonData jsonResult = null;
+                try { jsonResult = JsonMapper.ToObject(uwr.downloadHandler.text); }
+                catch (JsonException e) { Debug.LogFormat("<color=red>Error while reading the answer: {0}</color>", e.Message); }
                 if (callback != null)
                 {
                     callback(jsonResult);
                 }
             }
+			uwr.Dispose();
 		}
 
 		public void LogContents()

@@ -63,7 +63,7 @@ namespace telnotia
 
             Vector3 angles = mct.eulerAngles;
             orbitAngle.x = angles.y;
-            orbitAngle.y = angles.x;
+            orbitAngle.y = angles.x > 180f ? angles.x - 360f : angles.x;
         }
 
         protected virtual void LateUpdate()

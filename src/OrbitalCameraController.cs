@@ -261,6 +261,7 @@ namespace telnotia
             {
                 on = true;
                 pressedPos = updatePos = prevPos = pos;
+                deltaPos = Vector3.zero;
             }
             public void UpdateDelta(Vector3 pos)
             {
@@ -322,7 +323,7 @@ namespace telnotia
                 }
             }
 
-            // Counts held slots: exactly two starts the pinch, one rotates by slot 0's delta, and
+            // Counts held slots: exactly two starts the pinch, one rotates by the held slot's delta, and
             // any count other than two stops a running pinch.
             int index = 0;
             foreach (var v in inputElements)
@@ -342,7 +343,8 @@ namespace telnotia
                 //OnePad
                 if(index == 1)
                 {
-                    SetRotate(inputElements[0].deltaPos.x * dragRotSpeed, inputElements[0].deltaPos.y * dragRotSpeed);
+                    InputElement held = inputElements[0].on ? inputElements[0] : inputElements[1];
+                    SetRotate(held.deltaPos.x * dragRotSpeed, held.deltaPos.y * dragRotSpeed);
                 }
 
                 if (co_touchScale != null)

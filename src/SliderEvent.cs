@@ -29,6 +29,7 @@ namespace telnotia
         public void OnRulerInitialized(int count)
         {
             ClearRulers();
+            prevOrder = -1;
 
             int length = count + 1;
 

@@ -34,9 +34,9 @@ using System.Linq;
 					{
 						GameObject obj = new GameObject("SoundManager");
 						SoundManager.instance = obj.AddComponent<SoundManager>();
-						SoundManager.instance.SetupAudio();
 						DontDestroyOnLoad(obj);
 					}
+					SoundManager.instance.SetupAudio();
 				}
 
 				return instance;

@@ -110,7 +110,7 @@ namespace telnotia
 		/// <summary>
 		/// True only while the network layer reports a link and the timestamp, set by
 		/// InitConnectTest and by each 0xFF/0xFE packet, is recent. A gap of 3 min 10 s gives
-		/// Minutes 3 and returns false; a gap of 2 min 59 s still passes.
+		/// TotalMinutes 3.17 and returns false; a gap of 2 min 59 s still passes.
 		/// </summary>
 		public bool IsConnected()
 		{
@@ -120,7 +120,7 @@ namespace telnotia
 
 			System.DateTime tNow = DateTime.Now;
 			TimeSpan ts = tNow - m_dtConnectionTest;
-			if (ts.Minutes > 2)
+			if (ts.TotalMinutes >= 3)
 				return false;
 
 			return true;

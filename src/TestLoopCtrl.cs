@@ -1,6 +1,6 @@
 /*
- * Pressing F8 adds a Highlighter to the target when none exists, or turns off and destroys the
- * current one, then calls FlashingOn in red.
+ * Pressing F8 adds a Highlighter to the target flashing in red when none exists, or turns off and
+ * destroys the current one.
  */
 using UnityEngine;
  namespace telnotia
@@ -21,8 +21,8 @@ using UnityEngine;
 				else
 				{
 					highlighter = target.AddComponent<HighlightingSystem.Highlighter>();
+					highlighter.FlashingOn(Color.red, Color.red, 1.0f);
 				}
-				highlighter.FlashingOn(Color.red, Color.red, 1.0f);
 
 			}
 		}

@@ -104,6 +104,9 @@ namespace telnotia
                     child.SetActive(0 == currentState);
                 }
 
+                if (null == buttonUI)
+                    return;
+
                 var col = buttonUI.GetComponent<Image>().color;
                 col.a = 1.0f; //투명도 초기화
                 buttonUI.GetComponent<Image>().color = col;

@@ -120,7 +120,7 @@ namespace telnotia
             }
             else if (col.a < TwinkleInfo.minAlpha)
             {
-                col.a = TwinkleInfo.maxAlpha;
+                col.a = TwinkleInfo.minAlpha;
                 twinkleInfo.towardIncrement = true;
 
                 twinkleInfo.count++;

@@ -34,7 +34,7 @@ namespace telnotia
                 {
                         base.Reinit();
 
-                        if (aniClip != null)
+                        if (aniClip != null && unitObject != null)
                         {
                                 Animation anim = unitObject.GetComponent<Animation>();
 
@@ -62,7 +62,10 @@ namespace telnotia
                         if (IsCompleted) return;
 
                         if (unitObject == null)
+                        {
                                 IsCompleted = true;
+                                return;
+                        }
 
                         if (aniClip != null)
                         {
@@ -96,6 +99,7 @@ namespace telnotia
 
                 public override void FastProcess()
                 {
+                        if (unitObject == null) return;
                         unitObject.SetActive(!reverseAnimation);
 
                         if (aniClip != null)

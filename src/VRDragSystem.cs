@@ -293,7 +293,7 @@ namespace telnotia
                             destPosition.x = 0f;
                             return true;
                         }
-                        else if (0f >= contentScrollMoveMaxSize && contentPosition.x > 0.1f)
+                        else if (0f >= contentScrollMoveMaxSize && 0f >= contentPosition.x)
                         {
                             destPosition = content.localPosition;
                             destPosition.x = 0f;

@@ -61,6 +61,7 @@ namespace telnotia
                 case VRKeyCode.Grip: { return zoomAction.GetStateDown(InputSources); }
                 case VRKeyCode.Trigger: { return triggerAction.GetStateDown(InputSources); }
                 case VRKeyCode.Menu: { return menuAction.GetStateDown(InputSources); }
+                case VRKeyCode.PadTouch: { return padTouchAction.GetStateDown(InputSources); }
                 case VRKeyCode.PadTopPress: { return padTopPressAction.GetStateDown(InputSources); }
                 case VRKeyCode.PadBottomPress: { return padBottomPressAction.GetStateDown(InputSources); }
                 case VRKeyCode.PadLeftPress: { return padLeftPressAction.GetStateDown(InputSources); }

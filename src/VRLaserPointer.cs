@@ -291,7 +291,7 @@ namespace telnotia
                         pointerArgs.target = contentHover;
                         OnPointerEnter(pointerArgs);
                     }
-                    else
+                    else if (contentHover != rect.gameObject)
                     {
                         contentHover = rect.gameObject;
                         pointerArgs.target = contentHover;

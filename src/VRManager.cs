@@ -176,7 +176,7 @@ namespace telnotia
             if (null == cameraRig)
             {
                 cameraRig = GameObject.Find("[CameraRig]");
-                if (null != cameraRig && CameraType.VR == camType)
+                if (null == cameraRig && CameraType.VR == camType)
                     return;
             }
 
@@ -298,8 +298,9 @@ namespace telnotia
                         canvasList[i].transform.localScale = dataConfig.localScale[i];
                 }
             }
-            catch
+            catch (System.Exception e)
             {
+                Debug.LogErrorFormat("VRManager.LoadData> {0}", e.Message);
             }
         }
 

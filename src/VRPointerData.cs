@@ -273,7 +273,10 @@ namespace telnotia
         private void UpdatePress(GameObject target)
         {
             if (null == target)
+            {
+                pointerPress = null;   // a press on nothing leaves no object pressed
                 return;
+            }
 
             pointerPress = target;
         }
