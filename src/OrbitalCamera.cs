@@ -63,7 +63,7 @@ namespace telnotia
 
             Vector3 angles = mct.eulerAngles;
             orbitAngle.x = angles.y;
-            orbitAngle.y = angles.x > 180f ? angles.x - 360f : angles.x;
+            orbitAngle.y = angles.x;
         }
 
         protected virtual void LateUpdate()
@@ -95,16 +95,16 @@ namespace telnotia
         }
 
         /// <summary>
-        /// Wraps by 360 only once before clamping; e.g. 370 becomes 10 and is then clamped to the
-        /// range.
+        /// Wraps once into -180..180 before clamping; e.g. 350 becomes -10 and 370 becomes 10, and
+        /// the result is then clamped to the range.
         /// </summary>
         private float ClampAngle(float angle, float min, float max)
         {
-            if (angle < -360f)
+            if (angle < -180f)
             {
                 angle += 360f;
             }
-            if (angle > 360f)
+            if (angle > 180f)
             {
                 angle -= 360f;
             }

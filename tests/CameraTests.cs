@@ -62,6 +62,18 @@ namespace ModularClient.Tests
         }
 
         [Fact]
+        public void Handed_over_below_its_target_the_orbit_camera_keeps_looking_up()
+        {
+            Open(endIntro: false);
+            var intro = GameObject.Find("IntroCamera").GetComponent<IntroCamera>();
+            cam.position = intro.targetPos + new Vector3(0, -4, -10);
+            Frames(2);
+            Input.SetKey(KeyCode.Mouse0, true); Frames(1); Input.SetKey(KeyCode.Mouse0, false); Frames(1);
+            Assert.Equal(-21.8f, orbit.orbitAngle.y, 0); // not clamped to straight down
+            Assert.True(cam.forward.y > 0);
+        }
+
+        [Fact]
         public void Mouse_left_drag_rotates_right_drag_pans_and_the_wheel_zooms_within_limits()
         {
             Open();
@@ -103,6 +115,12 @@ namespace ModularClient.Tests
             Input.SetTouch(0, new Vector2(50, 100), TouchPhase.Moved);
             Input.SetTouch(1, new Vector2(250, 100), TouchPhase.Moved); Frames(2);
             Assert.True(orbit.distance < distance); // fingers apart: closer
+
+            Input.SetTouch(0, new Vector2(40, 100), TouchPhase.Moved); Frames(1);
+            Input.SetTouch(0, new Vector2(40, 100), TouchPhase.Ended); Frames(1);
+            yaw = orbit.orbitAngle.x;
+            Frames(3); // the second finger rests: the lifted one's last move is not replayed
+            Assert.Equal(yaw, orbit.orbitAngle.x, 2);
         }
 
         [Fact]

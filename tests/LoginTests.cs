@@ -76,6 +76,18 @@ namespace ModularClient.Tests
         }
 
         [Fact]
+        public void A_product_whose_thumbnail_cannot_be_fetched_is_left_out_of_the_lobby()
+        {
+            run = new ClientRun();
+            System.IO.File.Delete(System.IO.Path.Combine(run.Settings.DataDir, "files", "thumbs", "gearbox.png"));
+            Type("IdInput", "trainee");
+            Type("PasswordInput", "train123");
+            ClientRun.Click("LoginButton");
+            Assert.True(Host.RunUntil(() => Engine.ActiveScene == LobbyScene.Name));
+            Assert.Equal(new[] { "Pump" }, ProductList.ProductInfos.Select(p => p.Desc));
+        }
+
+        [Fact]
         public void Offline_login_goes_straight_to_the_lobby_and_tells_the_menu_server()
         {
             run = new ClientRun(offline: true);
@@ -154,6 +166,21 @@ namespace ModularClient.Tests
             Assert.Single(ClientRun.Audio.oneShots);
             SoundManager.Instance.StopBackground();
             Assert.True(Host.RunUntil(() => !SoundManager.Instance.IsBackgroundPlaying(), 3)); // after the click's 0.3 s
+        }
+
+        [Fact]
+        public void A_sound_manager_placed_in_the_scene_plays_through_its_own_audio_source()
+        {
+            Support.NewRun();
+            Support.Scene("Placed", () =>
+            {
+                new GameObject("Sounds").AddComponent<SoundManager>();
+                SceneKit.Sounds(new[] { ("intro", 30f) }, ("click", 0.3f));
+            });
+            SoundManager.Instance.PlayBackground("intro");
+            SoundManager.Instance.Play("click");
+            Assert.True(SoundManager.Instance.IsBackgroundPlaying());
+            Assert.Equal("Sounds", SoundManager.Instance.name);
         }
     }
 }

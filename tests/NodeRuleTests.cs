@@ -98,6 +98,56 @@ namespace ModularClient.Tests
         }
 
         [Fact]
+        public void Animation_and_unit_nodes_without_their_object_or_Animation_complete_and_fast_forward()
+        {
+            var clip = new AnimationClip { name = "Take", length = 0.5f };
+            var anim = graph.Add<AnimationUpdate>();
+            anim.target = part; // no Animation component
+            anim.aniClip = clip;
+            RunUntilDone(anim, 0.1f);
+            Assert.True(anim.IsCompleted);
+            anim.FastProcess();
+            anim.target = null;
+            anim.FastProcess();
+
+            var unit = graph.Add<UnitStart>();
+            unit.aniClip = clip; // no unit object
+            unit.Process();
+            Assert.True(unit.IsCompleted);
+            unit.FastProcess();
+            unit.Reinit();
+        }
+
+        [Fact]
+        public void Async_nodes_complete_after_their_longest_delay_when_that_entry_is_empty()
+        {
+            var names = new List<string>();
+            ActionNameUpdateAsync.onActionNameUpdateAsync = n => names.Add(n);
+            var async = graph.Add<ActionNameUpdateAsync>();
+            async.actionNames = new[] { "first", "" };
+            async.timelines = new[] { "a", "b" };
+            async.delays = new[] { 0.1f, 0.2f };
+            RunUntilDone(async, 0.25f);
+            Assert.Equal(new[] { "first" }, names);
+            Assert.True(async.IsCompleted);
+
+            var hide = graph.Add<HideObjectAsync>();
+            hide.hiddenObjects = new[] { part, null };
+            hide.delays = new[] { 0.1f, 0.2f };
+            RunUntilDone(hide, 0.25f);
+            Assert.False(part.activeSelf);
+            Assert.True(hide.IsCompleted);
+
+            new GameObject("Camera").AddComponent<CameraSmooth>();
+            var camera = graph.Add<CameraDirectingAsync>();
+            camera.orbitals = new[] { "" };
+            camera.timelines = new[] { "a" };
+            camera.delays = new[] { 0.1f };
+            RunUntilDone(camera, 0.15f);
+            Assert.True(camera.IsCompleted);
+        }
+
+        [Fact]
         public void Async_nodes_fire_each_entry_after_its_delay_and_complete_with_the_last()
         {
             var names = new List<string>();

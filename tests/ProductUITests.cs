@@ -154,6 +154,19 @@ namespace ModularClient.Tests
         }
 
         [Fact]
+        public void The_full_list_scrolls_to_the_unit_dragged_to_and_then_leaves_the_scroll_to_the_user()
+        {
+            Open();
+            ClientRun.Click("FullListButton");
+            Commands.Drag(GameObject.Find("Slider"), 2);
+            var scroll = ui.textInfo.fullListScrollableList.rcScroll;
+            Assert.True(Host.RunUntil(() => scroll.normalizedPosition.y == 0f, 3));
+            scroll.normalizedPosition = new Vector2(0f, 0.5f);
+            Host.Run(0.2f);
+            Assert.Equal(0.5f, scroll.normalizedPosition.y);
+        }
+
+        [Fact]
         public void Dragging_the_slider_jumps_snaps_and_ghosts_the_other_units_releasing_restores_them()
         {
             Open();
@@ -244,12 +257,14 @@ namespace ModularClient.Tests
         public void Exit_asks_cancel_restores_the_bar_yes_quits()
         {
             Open();
+            ClientRun.Click("FullListButton");
             ClientRun.Click("ExitButton");
             Assert.Equal("Do you want to exit the program?", ui.exitPopupInfo.text_message.text);
             Assert.False(Shown("ControlButton"));
             Assert.False(GameObject.Find("CameraSetting").GetComponent<OrbitalCameraController>().Interactable);
             ClientRun.Click("ExitCancelButton");
             Assert.True(Shown("ControlButton"));
+            Assert.True(Shown("FullListCanvas"));
             Assert.False(Shown("ExitPopup"));
             Assert.True(GameObject.Find("CameraSetting").GetComponent<OrbitalCameraController>().Interactable);
 
@@ -265,6 +280,12 @@ namespace ModularClient.Tests
             ClientRun.Click("ExitButton");
             ClientRun.Click("LobbyButton");
             Assert.Equal(LobbyScene.Name, Engine.ActiveScene);
+
+            Engine.LoadSceneNow(ProductScene.Pump); // opened again: only the new bar answers the nodes' events
+            Host.Run(0.1f);
+            ClientRun.Audio.oneShots.Clear();
+            Commands.Hover(ClientRun.Find("CommandButton"));
+            Assert.Single(ClientRun.Effects, "hover");
         }
 
         [Fact]

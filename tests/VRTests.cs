@@ -21,7 +21,7 @@ namespace ModularClient.Tests
         static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(1f / 60); }
         static GameObject Right => GameObject.Find("Controller (right)");
 
-        void Open(bool useVR, string model)
+        void Open(bool useVR, string model, Action afterBuild = null)
         {
             run = new ClientRun();
             AccountRecord.useVRDeviceCheck = useVR;
@@ -29,6 +29,7 @@ namespace ModularClient.Tests
             AccountRecord.Save();
             run.Settings.VrModel = model;
             run.Start();
+            if (afterBuild != null) Engine.RegisterScene(ProductScene.Pump, () => { ProductScene.Build(run.Settings); afterBuild(); });
             Engine.LoadSceneNow(ProductScene.Pump);
             Frames(3);
             // Past the intro: a mouse button on the desktop, a trigger in VR.
@@ -72,6 +73,15 @@ namespace ModularClient.Tests
         }
 
         [Fact]
+        public void A_rig_not_assigned_to_the_VR_manager_is_found_in_the_scene()
+        {
+            Open(true, "VIVE", () => UnityEngine.Object.FindObjectOfType<VRManager>().cameraRig = null);
+            Assert.True(XRSettings.enabled);
+            Assert.Equal("[CameraRig]", Camera.main.transform.parent.name);
+            Assert.Equal(RenderMode.WorldSpace, GameObject.Find("ControlCanvas").GetComponent<Canvas>().renderMode);
+        }
+
+        [Fact]
         public void The_laser_hovers_presses_and_clicks_a_button_with_the_trigger()
         {
             Open(true, "VIVE");
@@ -93,6 +103,19 @@ namespace ModularClient.Tests
             Right.transform.rotation = Quaternion.Euler(-80, 0, 0); // at the sky
             Frames(1);
             Assert.Equal(idle, cursor.color);
+
+            var downs = GameObject.Find("ControlButton").AddComponent<DownCounter>();
+            Aim("ControlButton"); Trigger(true);
+            Right.transform.rotation = Quaternion.Euler(-80, 0, 0); Frames(1);
+            Trigger(false); // released away from it: no click
+            Trigger(true); Trigger(false); // a press on nothing reaches no earlier pressed control
+            Assert.Equal(1, downs.downs);
+        }
+
+        sealed class DownCounter : MonoBehaviour, UnityEngine.EventSystems.IPointerDownHandler
+        {
+            public int downs;
+            public void OnPointerDown(UnityEngine.EventSystems.PointerEventData e) => downs++;
         }
 
         [Fact]
@@ -129,10 +152,30 @@ namespace ModularClient.Tests
             Host.Run(2f);
             Assert.Equal(60f, content.localPosition.y, 0); // settled back at the last row
 
-            // The entry under the laser is picked and the flow jumps to it.
-            Right.transform.LookAt(UnityEngine.Object.FindObjectsOfType<FullListElement>()[1].transform.position); Frames(1);
+            // The entry under the laser is entered once and picked, and the flow jumps to it.
+            int enters = 0;
+            Right.GetComponent<VRLaserPointer>().PointerEnter += e => { if (e.target.GetComponent<FullListElement>() != null) enters++; };
+            Right.transform.LookAt(UnityEngine.Object.FindObjectsOfType<FullListElement>()[1].transform.position); Frames(5);
+            Assert.Equal(1, enters);
             Trigger(true); Trigger(false);
             Assert.Equal("Impeller", UnityEngine.Object.FindObjectOfType<ModularGenericUI>().textInfo.unitnameUI.text);
+        }
+
+        [Fact]
+        public void A_horizontal_list_narrower_than_its_view_springs_back_after_a_drag_to_the_left()
+        {
+            Open(true, "VIVE");
+            var view = SceneKit.Ui("Strip", GameObject.Find("UICamera").transform);
+            ((RectTransform)view.transform).sizeDelta = new Vector2(300, 60);
+            var scroll = view.AddComponent<ScrollRect>();
+            scroll.vertical = false;
+            scroll.content = (RectTransform)SceneKit.Ui("Content", view.transform).transform;
+            ((RectTransform)SceneKit.Ui("Item", scroll.content).transform).sizeDelta = new Vector2(100, 60);
+            view.AddComponent<VRDragSystem>();
+            Frames(1);
+            scroll.content.localPosition = new Vector3(-40, 0, 0);
+            Host.Run(1f);
+            Assert.Equal(0f, scroll.content.localPosition.x, 1);
         }
 
         [Fact]
@@ -171,6 +214,9 @@ namespace ModularClient.Tests
             Open(true, "Oculus Rift S");
             Assert.Equal(VRManager.DeviceType.Oculus, VRManager.deviceType);
             var R = SteamVR_Input_Sources.RightHand; var L = SteamVR_Input_Sources.LeftHand;
+            Action("PadTouch").SetState(R, true);
+            Frames(1);
+            Assert.True(VRInput.VRKeyDown(VRInput.VRKeyCode.PadTouch, R));
             Action("Grip").SetState(R, true);
             Frames(1);
             Assert.True(VRInput.VRKeyDown(VRInput.VRKeyCode.Grip, R));
