@@ -24,6 +24,8 @@ namespace ModularClient.Example
         public bool UseLog = true;
         /// <summary>The folder the program runs from: the account file and PlayerPrefs go here.</summary>
         public string Home = Path.Combine(Path.GetTempPath(), "ModularClient");
+        /// <summary>The authority that issues the stand-in HTTP server's TLS certificates, trusted as this machine's own.</summary>
+        public System.Security.Cryptography.X509Certificates.X509Certificate2 TrustedRoot;
         /// <summary>The stand-in servers' data folder.</summary>
         public string DataDir = Path.Combine(AppContext.BaseDirectory, "data");
     }
@@ -47,7 +49,10 @@ namespace ModularClient.Example
             PlayerPrefs.Reload();
             UnityEngine.XR.XRDevice.model = settings.VrModel;
             UnityEngine.XR.XRSettings.enabled = settings.VrModel != ""; // the VR runtime starts when a headset is there
-            // NetworkAPI's base URL stays as written: its requests reach the stand-in through this proxy.
+            // NetworkAPI's base URL stays as written: its requests reach the stand-in through this proxy,
+            // over TLS with a certificate from the stand-in's authority, which this machine trusts.
+            Engine.TrustedRoots.Clear();
+            if (settings.TrustedRoot != null) Engine.TrustedRoots.Add(settings.TrustedRoot);
             HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + settings.HttpPort) { BypassProxyOnLocal = true, BypassList = new[] { @"127\.0\.0\.1", "localhost" } };
 
             Engine.RegisterScene(LoginScene.Name, () => LoginScene.Build(settings));

@@ -34,6 +34,7 @@ namespace ModularClient.Example
             using var http = new HttpServer(httpPort, settings.DataDir, new Prefixed(Console.Out, "[server] "));
             settings.MenuPort = menu.Port;
             settings.HttpPort = http.Port;
+            settings.TrustedRoot = http.Authority;
             Console.WriteLine($"stand-in servers: menu 127.0.0.1:{menu.Port}, HTTP 127.0.0.1:{http.Port}; home {settings.Home}");
             Console.WriteLine(Commands.Help);
 

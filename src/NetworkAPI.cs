@@ -154,7 +154,7 @@ namespace telnotia
 	public class NetworkAPI : Singleton<NetworkAPI>
 	{
 
-		readonly string m_szBaseURL = "http://api.example/api/";
+		readonly string m_szBaseURL = "https://api.example/api/";
 
 		public string m_szToken = "";
 		public string m_szRefreshToken = "";

@@ -15,20 +15,21 @@ namespace ModularClient.Tests
         public readonly HostSettings Settings;
         public readonly MenuServer Menu;
         public readonly HttpServer Http;
+        public readonly StringWriter HttpLog = new StringWriter();
         public readonly ConcurrentQueue<(byte cls, byte evt, string text)> Received = new ConcurrentQueue<(byte, byte, string)>();
 
         public ClientRun(bool offline = false)
         {
             string dir = Support.DataCopy();
             Menu = new MenuServer(0, Path.Combine(dir, "data"), 3600, TextWriter.Null);
-            Http = new HttpServer(0, Path.Combine(dir, "data"), TextWriter.Null);
+            Http = new HttpServer(0, Path.Combine(dir, "data"), TextWriter.Synchronized(HttpLog));
             Menu.PacketReceived += (c, e, body) =>
             {
                 string s = "";
                 if (body.Length >= 2) NetString.ReadString(new BinaryReader(new MemoryStream(body)), ref s);
                 Received.Enqueue((c, e, s));
             };
-            Settings = new HostSettings { MenuPort = Menu.Port, HttpPort = Http.Port, Offline = offline, Home = Path.Combine(dir, "home"), DataDir = Path.Combine(dir, "data") };
+            Settings = new HostSettings { MenuPort = Menu.Port, HttpPort = Http.Port, TrustedRoot = Http.Authority, Offline = offline, Home = Path.Combine(dir, "home"), DataDir = Path.Combine(dir, "data") };
             Start();
         }
 

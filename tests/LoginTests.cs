@@ -73,6 +73,8 @@ namespace ModularClient.Tests
             Assert.True(Host.RunUntil(() => run.Got(HeadEvent.MENU_UPDATE, "Contents 대표 이미지 다운로드 완료")));
             Assert.True(run.Got(HeadEvent.MENU_LOGIN, "trainee"));
             Assert.True(run.Got(HeadEvent.MENU_UPDATE, "Request Contents List"));
+            Assert.Contains("https: POST /api/Login -> 200", run.HttpLog.ToString()); // the password and token go over TLS
+            Assert.Contains("https: POST /api/resource/ContentsList -> 200", run.HttpLog.ToString());
         }
 
         [Fact]

@@ -82,6 +82,8 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
         public static int FrameCount { get; private set; }
         public static string ActiveScene { get; private set; }
+        /// <summary>Certificate authorities this machine trusts besides the system's (the host adds the stand-in server's).</summary>
+        public static System.Security.Cryptography.X509Certificates.X509Certificate2Collection TrustedRoots { get; } = new System.Security.Cryptography.X509Certificates.X509Certificate2Collection();
 
         /// <summary>Registers the builder that creates a scene's objects when it is loaded.</summary>
         public static void RegisterScene(string sceneName, Action builder) => builders[sceneName] = builder;

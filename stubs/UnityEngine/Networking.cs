@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine: UnityWebRequest doing real transfers (http:// through HttpClient,
-// which follows the process's HTTP proxy setting, and file:// from disk) while frames go on, and
+// Stand-in for the Unity engine: UnityWebRequest doing real transfers (http:// and https:// through
+// HttpClient, which follows the process's HTTP proxy setting and accepts a server certificate that
+// the system or Engine.TrustedRoots vouches for, and file:// from disk) while frames go on, and
 // asset bundles in this stand-in's own text format: one "scene: <path>", "asset: <name>" or
 // "bundle: <name>" line each. XR settings and device, set by the host.
 using System;
@@ -7,6 +8,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -102,7 +105,8 @@ namespace UnityEngine.Networking
                             msg.Content.Headers.Remove(h.Key);
                             msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                         }
-                    using var client = new HttpClient(); // picks up HttpClient.DefaultProxy as set now
+                    // picks up HttpClient.DefaultProxy as set now
+                    using var client = new HttpClient(new SocketsHttpHandler { SslOptions = { RemoteCertificateValidationCallback = Trusted } });
                     using var response = await client.SendAsync(msg, HttpCompletionOption.ResponseHeadersRead, cancel.Token);
                     responseCode = (long)response.StatusCode;
                     expected = response.Content.Headers.ContentLength ?? -1;
@@ -124,6 +128,17 @@ namespace UnityEngine.Networking
                 Fail(e is OperationCanceledException ? "Request aborted" : "Cannot connect to destination host", true);
             }
             catch (Exception e) { Fail(e.Message, true); }
+        }
+
+        static bool Trusted(object sender, X509Certificate certificate, X509Chain systemChain, SslPolicyErrors errors)
+        {
+            if (errors == SslPolicyErrors.None) return true;
+            if (errors != SslPolicyErrors.RemoteCertificateChainErrors || Engine.TrustedRoots.Count == 0) return false;
+            using var chain = new X509Chain();
+            chain.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
+            chain.ChainPolicy.CustomTrustStore.AddRange(Engine.TrustedRoots);
+            chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+            return chain.Build(X509CertificateLoader.LoadCertificate(certificate.GetRawCertData()));
         }
 
         void Fail(string message, bool network)
