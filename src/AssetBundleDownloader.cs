@@ -179,22 +179,22 @@ namespace telnotia
                         request.downloadHandler.text.Contains("StartupScene") &&
                         request.downloadHandler.text.Contains("BundleSizeCount"))
                     {
-                        var sep = ((string)request.downloadHandler.text).Split("\n".ToCharArray())[0];
-                        startupBundle = sep.Split(':')[1].Trim();
-                        sep = ((string)request.downloadHandler.text).Split("\n".ToCharArray())[1];
-                        startupScene = sep.Split(':')[1].Trim();
-                        sep = ((string)request.downloadHandler.text).Split("\n".ToCharArray())[2];
-                        int count = int.Parse(sep.Split(':')[1].Trim());
+                        var line = request.downloadHandler.text.Split("\n".ToCharArray())[0];
+                        startupBundle = line.Split(':')[1].Trim();
+                        line = request.downloadHandler.text.Split("\n".ToCharArray())[1];
+                        startupScene = line.Split(':')[1].Trim();
+                        line = request.downloadHandler.text.Split("\n".ToCharArray())[2];
+                        int count = int.Parse(line.Split(':')[1].Trim());
 
                         for (int i = 0; i < count; ++i)
                         {
-                            sep = ((string)request.downloadHandler.text).Split("\n".ToCharArray())[i + 3];
+                            line = request.downloadHandler.text.Split("\n".ToCharArray())[i + 3];
 
                             foreach (var bundle in bundleInfo)
                             {
-                                if (bundle.bundleName.Equals(sep.Split(':')[0].Trim()))
+                                if (bundle.bundleName.Equals(line.Split(':')[0].Trim()))
                                 {
-                                    bundle.bundleSize = ulong.Parse(sep.Split(':')[1].Trim());
+                                    bundle.bundleSize = ulong.Parse(line.Split(':')[1].Trim());
                                     break;
                                 }
                             }
@@ -258,7 +258,7 @@ namespace telnotia
                         bool shouldCleanCache = false;
                         if (www.downloadHandler.text.Contains("ManifestFileVersion"))
                         {
-                            hash = Hash128.Parse(((string)www.downloadHandler.text).Split("\n".ToCharArray())[5].Split(':')[1].Trim());
+                            hash = Hash128.Parse(www.downloadHandler.text.Split("\n".ToCharArray())[5].Split(':')[1].Trim());
                             if (hash.isValid)
                             {
                                 if (!Caching.IsVersionCached(url + "/" + bundle.bundleName, hash))

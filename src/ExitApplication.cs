@@ -33,16 +33,16 @@ namespace telnotia
                     button.enabled = true;
                 }
 
-                var bt = element.GetComponent<PointerEvent>();
-                if (null != bt)
+                var pointerEvent = element.GetComponent<PointerEvent>();
+                if (null != pointerEvent)
                 {
-                    bt.enabled = true;
+                    pointerEvent.enabled = true;
                 }
 
-                var uih = element.GetComponent<UIHoverEvent>();
-                if (null != uih)
+                var hoverEvent = element.GetComponent<UIHoverEvent>();
+                if (null != hoverEvent)
                 {
-                    uih.enabled = true;
+                    hoverEvent.enabled = true;
                 }
 
                 var eventTrigger = element.GetComponent<EventTrigger>();
@@ -69,16 +69,16 @@ namespace telnotia
                         button.enabled = false;
                     }
 
-                    var bt = element.GetComponent<PointerEvent>();
-                    if (null != bt)
+                    var pointerEvent = element.GetComponent<PointerEvent>();
+                    if (null != pointerEvent)
                     {
-                        bt.enabled = false;
+                        pointerEvent.enabled = false;
                     }
 
-                    var uih = element.GetComponent<UIHoverEvent>();
-                    if (null != uih)
+                    var hoverEvent = element.GetComponent<UIHoverEvent>();
+                    if (null != hoverEvent)
                     {
-                        uih.enabled = false;
+                        hoverEvent.enabled = false;
                     }
 
                     var eventTrigger = element.GetComponent<EventTrigger>();

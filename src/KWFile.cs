@@ -16,13 +16,13 @@ namespace telnotia
         {
             try
             {
-                FileStream LoggingStream = new FileStream(GetPathForDocumentsFile(a_szFileName), FileMode.Create, FileAccess.Write);
-                StreamWriter writer = new StreamWriter(LoggingStream);
+                FileStream fileStream = new FileStream(GetPathForDocumentsFile(a_szFileName), FileMode.Create, FileAccess.Write);
+                StreamWriter writer = new StreamWriter(fileStream);
 
                 writer.WriteLine(a_szData);
 
                 writer.Close();
-                LoggingStream.Close();
+                fileStream.Close();
             }
             catch (Exception ex)
             {   
@@ -35,13 +35,13 @@ namespace telnotia
         {
             try
             {
-                FileStream LoggingStream = new FileStream(GetPathForDocumentsFile(a_szFileName), FileMode.Create, FileAccess.Write);
-				BinaryWriter writer = new BinaryWriter(LoggingStream);
+                FileStream fileStream = new FileStream(GetPathForDocumentsFile(a_szFileName), FileMode.Create, FileAccess.Write);
+				BinaryWriter writer = new BinaryWriter(fileStream);
 
                 writer.Write(a_szData);
 
                 writer.Close();
-                LoggingStream.Close();
+                fileStream.Close();
             }
             catch (Exception ex)
             {   
@@ -83,7 +83,7 @@ namespace telnotia
             return null;
         }
 
-        public static string ReadBynary(string a_szFileName)
+        public static string ReadBinary(string a_szFileName)
         {
             try
             {
@@ -95,8 +95,7 @@ namespace telnotia
                     {
                     BinaryReader reader = new BinaryReader(fileStream);
 
-                    string szResult = null;
-					szResult = reader.ReadString();
+                    string szResult = reader.ReadString();
 
                     reader.Close();
                     fileStream.Close();

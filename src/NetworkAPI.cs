@@ -339,7 +339,7 @@ namespace telnotia
 			return item.seq;
 		}
 
-		public string GetContentsBunldeUrl (string contentsName)
+		public string GetContentsBundleUrl (string contentsName)
 		{
 			var item = contentsList.Find( x => x.name.Equals(contentsName));
 			

@@ -114,12 +114,10 @@ namespace telnotia
 		/// </summary>
 		public bool IsConnected()
 		{
-			bool res = Singleton<MKWNetwork>.Instance.IsConnected();
-			if(res == false)
+			if (!Singleton<MKWNetwork>.Instance.IsConnected())
 				return false;
 
-			System.DateTime tNow = DateTime.Now;
-			TimeSpan ts = tNow - m_dtConnectionTest;
+			TimeSpan ts = DateTime.Now - m_dtConnectionTest;
 			if (ts.TotalMinutes >= 3)
 				return false;
 
@@ -297,7 +295,7 @@ namespace telnotia
             // The first UInt16 is the result code. Any value other than 0 makes
             // UXServerControl.CheckState resend the login on its next run.
             UInt16 result = br.ReadUInt16();
-            if (result == 0)
+            if (result == KW_ERROR.ERROR_SUCCESS)
 	              needToRetryLogin = false;
 	        else
 	              needToRetryLogin = true;
