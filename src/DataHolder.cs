@@ -66,8 +66,8 @@ namespace telnotia
         public List<int> roots = new List<int>();
 
         private List<Tree> activeTrees = new List<Tree>();
-        private List<Tree> treesToRemoved = new List<Tree>();
-        private List<Tree> treesToAdded = new List<Tree>();
+        private List<Tree> treesToRemove = new List<Tree>();
+        private List<Tree> treesToAdd = new List<Tree>();
 
         public static Action onRegisterEventHandler;
 
@@ -84,8 +84,8 @@ namespace telnotia
             dic.Clear();
             roots.Clear();
             activeTrees.Clear();
-            treesToRemoved.Clear();
-            treesToAdded.Clear();
+            treesToRemove.Clear();
+            treesToAdd.Clear();
         }
 
         public void FixTypeOfNodes()
@@ -384,9 +384,9 @@ namespace telnotia
             Debug.LogFormat("main> uid: {0}, type: {1}, parent: {2}, child: {3}, sibling count: {4}", tree.nodeID, n.GetType(), tree.parentID, tree.childID, tree.siblings.Count);
             foreach (var sid in tree.siblings)
             {
-                Node sin = nodes.Find(x => x.uid == sid);
-                Tree s = dic[sid];
-                Debug.LogFormat("sibling> uid: {0}, type: {1}, parent: {2}", s.nodeID, sin.GetType(), s.parentID);
+                Node siblingNode = nodes.Find(x => x.uid == sid);
+                Tree siblingTree = dic[sid];
+                Debug.LogFormat("sibling> uid: {0}, type: {1}, parent: {2}", siblingTree.nodeID, siblingNode.GetType(), siblingTree.parentID);
             }
 
             if (tree.childID != -1) DebugTraverse(dic[tree.childID]);
@@ -414,9 +414,9 @@ namespace telnotia
 
         public Node FindTypeOfRootNode(Type type)
         {
-            foreach (int roodId in roots)
+            foreach (int rootId in roots)
             {
-                Node n = GetNodeByID(roodId);
+                Node n = GetNodeByID(rootId);
                 if (n.GetType() != type) continue;
 
                 return n;
@@ -479,8 +479,8 @@ namespace telnotia
             if (Time.timeScale == 0) return;
 
             // start/update/complete roots.
-            treesToRemoved.Clear();
-            treesToAdded.Clear();
+            treesToRemove.Clear();
+            treesToAdd.Clear();
             foreach (var tree in activeTrees)
             {
                 // update this node.
@@ -492,7 +492,7 @@ namespace telnotia
                     // check if completed this node.
                     if (node.IsCompleted)
                     {
-                        treesToRemoved.Add(tree);
+                        treesToRemove.Add(tree);
 
                         foreach (var sid in tree.siblings)
                         {
@@ -501,7 +501,7 @@ namespace telnotia
                             Tree sTree = GetTreeByID(sid);
                             if (sTree == null) continue;
 
-                            treesToAdded.Add(sTree);
+                            treesToAdd.Add(sTree);
                         }
 
                         if (tree.childID != -1)
@@ -509,7 +509,7 @@ namespace telnotia
                             Tree childTree = GetTreeByID(tree.childID);
                             if (childTree != null)
                             {
-                                treesToAdded.Add(childTree);
+                                treesToAdd.Add(childTree);
                             }
                         }
                     }
@@ -517,13 +517,13 @@ namespace telnotia
             }
 
             // remove the root in the list.
-            foreach (var tree in treesToRemoved)
+            foreach (var tree in treesToRemove)
             {
                 activeTrees.Remove(tree);
             }
 
             // add the sibling or child in the list.
-            foreach (var tree in treesToAdded)
+            foreach (var tree in treesToAdd)
             {
                 activeTrees.Add(tree);
             }
@@ -531,9 +531,9 @@ namespace telnotia
 
         public Tree FindStartFlow(string flowName)
         {
-            foreach (var roodId in roots)
+            foreach (var rootId in roots)
             {
-                Node n = GetNodeByID(roodId);
+                Node n = GetNodeByID(rootId);
                 if (n == null) continue;
                 if (n.GetType() != typeof(FlowStart)) continue;
 
@@ -603,9 +603,9 @@ namespace telnotia
         {
             List<Node> list = null;
 
-            foreach (var roodId in roots)
+            foreach (var rootId in roots)
             {
-                Node n = GetNodeByID(roodId);
+                Node n = GetNodeByID(rootId);
                 if (n == null) continue;
                 if (n.GetType() != typeof(FlowStart)) continue;
                 var fs = n as FlowStart;

@@ -75,10 +75,10 @@ namespace telnotia
 
             if (onUpdateProcessName != null) onUpdateProcessName(assembleName);
 
-            foreach (GameObject n in visibleObjects)
+            foreach (GameObject visibleObject in visibleObjects)
             {
-                if (n == null) continue;
-                n.SetActive(assemblyType == UICommandState.ProcessState.Disassemble);
+                if (visibleObject == null) continue;
+                visibleObject.SetActive(assemblyType == UICommandState.ProcessState.Disassemble);
             }
 
             IsCompleted = true;
@@ -88,10 +88,10 @@ namespace telnotia
         {
             if (onUpdateProcessName != null) onUpdateProcessName(assembleName);
 
-            foreach (GameObject n in visibleObjects)
+            foreach (GameObject visibleObject in visibleObjects)
             {
-                if (n == null) continue;
-                n.SetActive(assemblyType == UICommandState.ProcessState.Disassemble);
+                if (visibleObject == null) continue;
+                visibleObject.SetActive(assemblyType == UICommandState.ProcessState.Disassemble);
             }
         }
 

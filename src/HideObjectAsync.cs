@@ -47,10 +47,10 @@ namespace telnotia
             StopAllCoroutines();
             coroutines.Clear();
 
-            foreach (GameObject n in hiddenObjects)
+            foreach (GameObject hiddenObject in hiddenObjects)
             {
-                if (n == null) continue;
-                n.SetActive(!useReverse);
+                if (hiddenObject == null) continue;
+                hiddenObject.SetActive(!useReverse);
             }
         }
 
@@ -61,10 +61,10 @@ namespace telnotia
             if (onlyOnce) return;
             onlyOnce = true;
 
-            foreach (GameObject n in hiddenObjects)
+            foreach (GameObject hiddenObject in hiddenObjects)
             {
-                if (n == null) continue;
-                n.SetActive(!useReverse);
+                if (hiddenObject == null) continue;
+                hiddenObject.SetActive(!useReverse);
             }
 
             // error handling: nothing to hide.
@@ -127,10 +127,10 @@ namespace telnotia
             StopAllCoroutines();
             coroutines.Clear();
 
-            foreach (GameObject n in hiddenObjects)
+            foreach (GameObject hiddenObject in hiddenObjects)
             {
-                if (n == null) continue;
-                n.SetActive(useReverse);
+                if (hiddenObject == null) continue;
+                hiddenObject.SetActive(useReverse);
             }
         }
     }

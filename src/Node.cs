@@ -80,7 +80,7 @@ namespace telnotia
                         {
                                 __DrawPoints();
 
-                                #region "Tile"
+                                #region "Title"
                                 GUILayout.BeginArea(rectTitle);
                                 GUILayout.Space(2);
                                 GUILayout.EndArea();
