@@ -63,13 +63,13 @@ using System.Collections.Generic;
 			// Every slot receives the same size, read once from the scroll view before the loop.
 			Vector2 contentSize = this.scrollRect.GetComponent<RectTransform>().sizeDelta;
 
-			foreach (Sprite s in sprites)
+			foreach (Sprite sprite in sprites)
 			{
-				GameObject obj = GameObject.Instantiate(this.slotPrefab);
-				obj.transform.SetParent(this.content.transform);
-				ResetTransform.DefaultReset_Local(obj.transform);
-				obj.GetComponent<Image>().sprite = s;
-				obj.GetComponent<ImageSlotHandler>().ContentSize = contentSize;
+				GameObject slotObject = GameObject.Instantiate(this.slotPrefab);
+				slotObject.transform.SetParent(this.content.transform);
+				ResetTransform.DefaultReset_Local(slotObject.transform);
+				slotObject.GetComponent<Image>().sprite = sprite;
+				slotObject.GetComponent<ImageSlotHandler>().ContentSize = contentSize;
 			}
 
 			this.content.transform.localPosition = Vector3.zero;

@@ -85,10 +85,10 @@ public class FullListElement : MonoBehaviour
 	{
 		// Looks up a CameraCommon in the scene on every press; when none exists, only the callback
 		// runs.
-		var camera_ = (CameraCommon)FindObjectOfType(typeof(CameraCommon));
-		if (camera_ != null)
+		var cameraCommon = FindObjectOfType<CameraCommon>();
+		if (cameraCommon != null)
 		{
-			camera_.GetComponent<OrbitalCameraController>().Interactable = false;
+			cameraCommon.GetComponent<OrbitalCameraController>().Interactable = false;
 		}
 		if (this.onStopScrolling != null)
 		{
@@ -96,12 +96,12 @@ public class FullListElement : MonoBehaviour
 		}
 	}
 
-	private void InteracableEnable()
+	private void InteractableEnable()
 	{
-		var camera_ = (CameraCommon)FindObjectOfType(typeof(CameraCommon));
-		if (camera_ != null)
+		var cameraCommon = FindObjectOfType<CameraCommon>();
+		if (cameraCommon != null)
 		{
-			camera_.GetComponent<OrbitalCameraController>().Interactable = true;
+			cameraCommon.GetComponent<OrbitalCameraController>().Interactable = true;
 		}
 	}
 
@@ -113,7 +113,7 @@ public class FullListElement : MonoBehaviour
 	public void OnPointerClick(EventHandler eventHandler)
 	{
 		this.OnClick();
-		this.InteracableEnable();
+		this.InteractableEnable();
 	}
 }
 }

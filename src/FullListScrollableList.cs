@@ -28,10 +28,10 @@ namespace telnotia
 
             for (int i = 0; i < unitNames.Count; i++)
             {
-                GameObject viewPoint = Instantiate<GameObject>(layoutElement);
-                viewPoint.transform.SetParent(verticalLayoutGroup.transform);
-                ResetTransform.Reset_Content(viewPoint.transform);
-                viewPoint.GetComponent<FullListElement>().Initialize(i, unitNames[i], OnStopScrolling, onElementClicked);
+                GameObject elementObject = Instantiate<GameObject>(layoutElement);
+                elementObject.transform.SetParent(verticalLayoutGroup.transform);
+                ResetTransform.Reset_Content(elementObject.transform);
+                elementObject.GetComponent<FullListElement>().Initialize(i, unitNames[i], OnStopScrolling, onElementClicked);
             }
 
             rcScroll.normalizedPosition = new Vector2(0.0f, 1.0f);

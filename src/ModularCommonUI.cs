@@ -114,7 +114,7 @@ namespace telnotia
 
         private void Start()
         {
-            cameraCommon = (CameraCommon)FindObjectOfType(typeof(CameraCommon));
+            cameraCommon = FindObjectOfType<CameraCommon>();
             if (cameraCommon == null)
             {
                 return;
@@ -341,10 +341,10 @@ namespace telnotia
                 return;
             }
 
-            ImageSlotHandler[] sprites = detailContent.GetComponentsInChildren<ImageSlotHandler>();
-            foreach (ImageSlotHandler sprite in sprites)
+            ImageSlotHandler[] slots = detailContent.GetComponentsInChildren<ImageSlotHandler>();
+            foreach (ImageSlotHandler slot in slots)
             {
-                DestroyImmediate(sprite.gameObject);
+                DestroyImmediate(slot.gameObject);
             }
 
             foreach (Sprite detailSprite in detailSprites)
@@ -587,7 +587,7 @@ namespace telnotia
             foreach (Option opt in values)
             {
                 string name = Enum.GetName(typeof(Option), opt);
-                optToggles[(int)opt].isOn = PlayerPrefs.GetInt(name, optInitialValues[(int)opt]) == 1 ? true : false;
+                optToggles[(int)opt].isOn = PlayerPrefs.GetInt(name, optInitialValues[(int)opt]) == 1;
             }
         }
 
@@ -634,7 +634,7 @@ namespace telnotia
 
         private void LoadVisualScriptSystem()
         {
-            dataHolder = FindObjectOfType(typeof(DataHolder)) as DataHolder;
+            dataHolder = FindObjectOfType<DataHolder>();
             if (dataHolder == null)
             {
                 Debug.Log("ModularCommonUI.Start> dataHolder not assigned");

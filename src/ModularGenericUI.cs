@@ -76,7 +76,7 @@ namespace telnotia
             }
             SetupUnitInfo();
 
-            cameraCommon = FindObjectOfType(typeof(CameraCommon)) as CameraCommon;
+            cameraCommon = FindObjectOfType<CameraCommon>();
             if (cameraCommon == null)
             {
                 Debug.LogError("ModularGenericUI.Awake> cameraCommon == null");
@@ -115,11 +115,11 @@ namespace telnotia
 
             UnitNameUpdate.onUpdateUnitName -= OnUpdateUnitName;
             UnitNameUpdate.onUpdateUnitName += OnUpdateUnitName;
-            UnitNameUpdate.onRemoveUnitName -= OnRemoveUnitname;
-            UnitNameUpdate.onRemoveUnitName += OnRemoveUnitname;
+            UnitNameUpdate.onRemoveUnitName -= OnRemoveUnitName;
+            UnitNameUpdate.onRemoveUnitName += OnRemoveUnitName;
 
-            UnitNameRemove.onRemoveUnitName -= OnRemoveUnitname;
-            UnitNameRemove.onRemoveUnitName += OnRemoveUnitname;
+            UnitNameRemove.onRemoveUnitName -= OnRemoveUnitName;
+            UnitNameRemove.onRemoveUnitName += OnRemoveUnitName;
 
             ActionNameUpdate.onUpdateActionName -= OnUpdateActionName;
             ActionNameUpdate.onUpdateActionName += OnUpdateActionName;
@@ -153,8 +153,8 @@ namespace telnotia
         {
             FlowStart.onUpdateProcessName -= OnUpdateProcessName;
             UnitNameUpdate.onUpdateUnitName -= OnUpdateUnitName;
-            UnitNameUpdate.onRemoveUnitName -= OnRemoveUnitname;
-            UnitNameRemove.onRemoveUnitName -= OnRemoveUnitname;
+            UnitNameUpdate.onRemoveUnitName -= OnRemoveUnitName;
+            UnitNameRemove.onRemoveUnitName -= OnRemoveUnitName;
             ActionNameUpdate.onUpdateActionName -= OnUpdateActionName;
             ActionNameUpdate.onRemoveActionName -= OnRemoveActionName;
             ActionNameRemove.onRemoveActionName -= OnRemoveActionName;
@@ -187,9 +187,9 @@ namespace telnotia
 
         private void ProcessRepeatPlayback()
         {
-            UICommandState.RepeatPlaybackState rps = GetRepeatPlaybackState();
+            UICommandState.RepeatPlaybackState repeatPlaybackState = GetRepeatPlaybackState();
             if (GetControlState() == UICommandState.ControlState.Play &&
-                rps == UICommandState.RepeatPlaybackState.Enable)
+                repeatPlaybackState == UICommandState.RepeatPlaybackState.Enable)
             {
                 commandStates[(int)UICommandState.UICommandType.Repeat].Twinkle();
             }
@@ -330,11 +330,11 @@ namespace telnotia
 
             if (GetProcessState() == UICommandState.ProcessState.Disassemble)
             {
-                textInfo.slider.maxValue = (float)disassembleUnits.Count;
+                textInfo.slider.maxValue = disassembleUnits.Count;
             }
             else 
             {
-                textInfo.slider.maxValue = (float)assembleUnits.Count;
+                textInfo.slider.maxValue = assembleUnits.Count;
             }
 
             OnFullList();
@@ -815,7 +815,7 @@ namespace telnotia
             UICommandState.ProcessState processState = GetProcessState();
             if (processState == UICommandState.ProcessState.Disassemble)
             {
-                textInfo.slider.maxValue = (float)disassembleUnits.Count;
+                textInfo.slider.maxValue = disassembleUnits.Count;
 
                 PlayFlow(processState,
                          (int)textInfo.slider.value,
@@ -827,7 +827,7 @@ namespace telnotia
             }
             else
             {
-                textInfo.slider.maxValue = (float)assembleUnits.Count;
+                textInfo.slider.maxValue = assembleUnits.Count;
 
                 // 사용자아 직접 슬라이더를 움직이는 거기 때문에 기존 조립 데이터 사용
                 UpdateTextInfo(processState,
@@ -982,7 +982,7 @@ namespace telnotia
                     {
                         if (node.uid == nodeID)
                         {
-                            textInfo.slider.maxValue = (float)disassembleUnits.Count;
+                            textInfo.slider.maxValue = disassembleUnits.Count;
                             break;
                         }
                         ++order;
@@ -994,7 +994,7 @@ namespace telnotia
                     {
                         if (node.uid == nodeID)
                         {
-                            textInfo.slider.maxValue = (float)assembleUnits.Count;
+                            textInfo.slider.maxValue = assembleUnits.Count;
                             break;
                         }
                         ++order;
@@ -1071,13 +1071,13 @@ namespace telnotia
             UICommandState.ProcessState processState = GetProcessState();
             if (processState == UICommandState.ProcessState.Disassemble)
             {
-                textInfo.slider.maxValue = (float)disassembleUnits.Count;
+                textInfo.slider.maxValue = disassembleUnits.Count;
 
                 PlayFlow(processState, (int)textInfo.slider.value, false);
             }
             else
             {
-                textInfo.slider.maxValue = (float)assembleUnits.Count;
+                textInfo.slider.maxValue = assembleUnits.Count;
 
                 PlayFlow(processState, (int)textInfo.slider.value, false);
             }
@@ -1095,11 +1095,11 @@ namespace telnotia
 
             if (GetProcessState() == UICommandState.ProcessState.Disassemble)
             {
-                textInfo.slider.value = (float)disassembleUnits.Count;
+                textInfo.slider.value = disassembleUnits.Count;
             }
             else
             {
-                textInfo.slider.value = (float)assembleUnits.Count;
+                textInfo.slider.value = assembleUnits.Count;
             }
 
             textInfo.StartTwinkleSlider();
@@ -1109,7 +1109,7 @@ namespace telnotia
 
         public void OnClickExitYes()
         {
-            ExitApplication exitApplication = GetComponent(typeof(ExitApplication)) as ExitApplication;
+            ExitApplication exitApplication = GetComponent<ExitApplication>();
             if (exitApplication == null)
             {
                 Debug.LogError("Component 'ExitApplication' not found.");
@@ -1139,8 +1139,8 @@ namespace telnotia
 
             if (textInfo != null)
             {
-                UICommandState.InformationState infomationState = GetInformationState();
-                textInfo.SetActive(infomationState == UICommandState.InformationState.Show);
+                UICommandState.InformationState informationState = GetInformationState();
+                textInfo.SetActive(informationState == UICommandState.InformationState.Show);
             }
             if (detailPopupInfo != null && detailPopupInfo.ShowDetailPopup)
             {
@@ -1255,7 +1255,7 @@ namespace telnotia
             UICommandState.ProcessState processState = GetProcessState();
             if (processState == UICommandState.ProcessState.Disassemble)
             {
-                textInfo.slider.maxValue = (float)disassembleUnits.Count;
+                textInfo.slider.maxValue = disassembleUnits.Count;
 
                 PlayFlow(processState,
                          (int)textInfo.slider.value,
@@ -1265,7 +1265,7 @@ namespace telnotia
             }
             else
             {
-                textInfo.slider.maxValue = (float)assembleUnits.Count;
+                textInfo.slider.maxValue = assembleUnits.Count;
 
                 PlayFlow(processState,
                          (int)textInfo.slider.value,
@@ -1414,7 +1414,7 @@ namespace telnotia
             textInfo.processUI.text = LanguagePack.Instance.GetText(processName);
         }
 
-        public void OnUpdateUnitName(string unitname)
+        public void OnUpdateUnitName(string unitName)
         {
             if (checkRepeatPlayback)
             {
@@ -1424,12 +1424,12 @@ namespace telnotia
             if (textInfo == null || textInfo.unitnameUI == null)
                 return;
 
-            textInfo.unitnameUI.text = LanguagePack.Instance.GetText(unitname);
+            textInfo.unitnameUI.text = LanguagePack.Instance.GetText(unitName);
 
             PlayAlarmSound();
         }
 
-        public void OnRemoveUnitname()
+        public void OnRemoveUnitName()
         {
             if (textInfo == null || textInfo.unitnameUI == null)
                 return;
@@ -1437,7 +1437,7 @@ namespace telnotia
             textInfo.unitnameUI.text = string.Empty;
         }
 
-        public void OnUpdateActionName(string actionname)
+        public void OnUpdateActionName(string actionName)
         {
             if(checkRepeatPlayback)
             {
@@ -1447,7 +1447,7 @@ namespace telnotia
             if (textInfo == null || textInfo.actionUI == null)
                 return;
 
-            textInfo.actionUI.text = actionname;
+            textInfo.actionUI.text = actionName;
         }
 
         public void OnRemoveActionName()
@@ -1551,7 +1551,7 @@ namespace telnotia
 
         public void PlayFlow(UICommandState.ProcessState processState,
                              int order,
-                             bool updateUnitname = false)
+                             bool updateUnitName = false)
         {
             if (dataHolder == null)
             {
@@ -1623,7 +1623,7 @@ namespace telnotia
                 }
             }
             
-            if (updateUnitname)
+            if (updateUnitName)
             {
                 if (processState == UICommandState.ProcessState.Disassemble)
                 {

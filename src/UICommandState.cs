@@ -101,7 +101,7 @@ namespace telnotia
             {
                 foreach (var child in childs)
                 {
-                    child.SetActive(0 == currentState);
+                    child.SetActive((int)CommandState.Collapsed == currentState);
                 }
 
                 if (null == buttonUI)

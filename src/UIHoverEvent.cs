@@ -19,7 +19,7 @@ namespace telnotia
             changeTextLanguage = GetComponent<ChangeTextLanguage>();
         }
 
-        public void OnHover(EventHandler eventHAndler)
+        public void OnHover(EventHandler eventHandler)
         {
             if (null != onPlayHoverSound)
             {
@@ -34,7 +34,7 @@ namespace telnotia
             }
         }
 
-        public void OnExit(EventHandler eventHAndler)
+        public void OnExit(EventHandler eventHandler)
         {
             transform.localScale = defaultScale;
 
