@@ -25,8 +25,8 @@ public class CameraSmooth : MonoBehaviour
     }
 
     void Start () {
-        OrbitalSetting[] oss = GetComponentsInChildren<OrbitalSetting>();
-        foreach(var setting in oss)
+        OrbitalSetting[] orbitalSettings = GetComponentsInChildren<OrbitalSetting>();
+        foreach(var setting in orbitalSettings)
         {
             if (setting.jsonAsset == null)
                 continue;

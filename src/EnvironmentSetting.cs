@@ -30,7 +30,7 @@ namespace telnotia
         // Start is called before the first frame update
         void Start()
         {
-            AddVSyncCount();
+            DisableVSync();
             ApplyFog();
             ApplySkybox();
             camInitialPosition = Camera.main.transform.position;
@@ -88,7 +88,7 @@ namespace telnotia
             }
         }
 
-        private void AddVSyncCount()
+        private void DisableVSync()
         {
             QualitySettings.vSyncCount = 0;
         }

@@ -22,8 +22,8 @@ namespace telnotia
         /// </summary>
         public float fastZoomSensitivity = 50f;
 
-        private Transform mct;
-        public Transform MainCameraTransform { get { return mct; } }
+        private Transform mainCameraTransform;
+        public Transform MainCameraTransform { get { return mainCameraTransform; } }
 
         private bool looking = false;
 
@@ -43,7 +43,7 @@ namespace telnotia
                 Debug.LogError("FreeCameraController> MainCamera not exist!");
                 return;
             }
-            mct = mainCamera.transform;
+            mainCameraTransform = mainCamera.transform;
 
             introCamera = GetComponentInChildren<IntroCamera>();
             if (introCamera == null)
@@ -72,7 +72,7 @@ namespace telnotia
                 return;
             }
 
-            if (mct == null)
+            if (mainCameraTransform == null)
             {
                 return;
             }
@@ -85,53 +85,53 @@ namespace telnotia
             // right.
             if (Input.GetKey(KeyCode.A) || Input.GetKey(KeyCode.LeftArrow))
             {
-                mct.position += -mct.right * speed * Time.unscaledDeltaTime;
+                mainCameraTransform.position += -mainCameraTransform.right * speed * Time.unscaledDeltaTime;
             }
             if (Input.GetKey(KeyCode.D) || Input.GetKey(KeyCode.RightArrow))
             {
-                mct.position += mct.right * speed * Time.unscaledDeltaTime;
+                mainCameraTransform.position += mainCameraTransform.right * speed * Time.unscaledDeltaTime;
             }
             if (Input.GetKey(KeyCode.W) || Input.GetKey(KeyCode.UpArrow))
             {
-                mct.position += mct.forward * speed * Time.unscaledDeltaTime;
+                mainCameraTransform.position += mainCameraTransform.forward * speed * Time.unscaledDeltaTime;
             }
             if (Input.GetKey(KeyCode.S) || Input.GetKey(KeyCode.DownArrow))
             {
-                mct.position += -mct.forward * speed * Time.unscaledDeltaTime;
+                mainCameraTransform.position += -mainCameraTransform.forward * speed * Time.unscaledDeltaTime;
             }
             // Q and E move along the camera's own up axis, while R/F and PageUp/PageDown below
             // move along world up whatever the tilt.
             if (Input.GetKey(KeyCode.Q))
             {
-                mct.position += mct.up * speed * Time.unscaledDeltaTime;
+                mainCameraTransform.position += mainCameraTransform.up * speed * Time.unscaledDeltaTime;
             }
             if (Input.GetKey(KeyCode.E))
             {
-                mct.position += -mct.up * speed * Time.unscaledDeltaTime;
+                mainCameraTransform.position += -mainCameraTransform.up * speed * Time.unscaledDeltaTime;
             }
             if (Input.GetKey(KeyCode.R) || Input.GetKey(KeyCode.PageUp))
             {
-                mct.position += Vector3.up * speed * Time.unscaledDeltaTime;
+                mainCameraTransform.position += Vector3.up * speed * Time.unscaledDeltaTime;
             }
             if (Input.GetKey(KeyCode.F) || Input.GetKey(KeyCode.PageDown))
             {
-                mct.position += -Vector3.up * speed * Time.unscaledDeltaTime;
+                mainCameraTransform.position += -Vector3.up * speed * Time.unscaledDeltaTime;
             }
 
             if (looking)
             {
                 // Mouse Y is subtracted, so pushing the mouse up tilts the view up; roll is forced
                 // to 0 each frame.
-                float newRotationY = mct.localEulerAngles.y + Input.GetAxis("Mouse X") * freeLookSensitivity;
-                float newRotationX = mct.localEulerAngles.x - Input.GetAxis("Mouse Y") * freeLookSensitivity;
-                mct.localEulerAngles = new Vector3(newRotationX, newRotationY, 0f);
+                float newRotationY = mainCameraTransform.localEulerAngles.y + Input.GetAxis("Mouse X") * freeLookSensitivity;
+                float newRotationX = mainCameraTransform.localEulerAngles.x - Input.GetAxis("Mouse Y") * freeLookSensitivity;
+                mainCameraTransform.localEulerAngles = new Vector3(newRotationX, newRotationY, 0f);
             }
 
             float axis = Input.GetAxis("Mouse ScrollWheel");
             if (axis != 0)
             {
-                float sensitive = fastMode ? fastZoomSensitivity : zoomSensitivity;
-                mct.position = mct.position + mct.forward * axis * sensitive;
+                float sensitivity = fastMode ? fastZoomSensitivity : zoomSensitivity;
+                mainCameraTransform.position = mainCameraTransform.position + mainCameraTransform.forward * axis * sensitivity;
             }
 
             // Press and release of the right button toggle looking; the look step above runs

@@ -21,8 +21,8 @@ namespace telnotia
         }
         public bool use = true;
 
-        private Transform mct;
-        public Transform MainCameraTransform { get { return mct; } }
+        private Transform mainCameraTransform;
+        public Transform MainCameraTransform { get { return mainCameraTransform; } }
         public Vector3 targetPos;
         public float radius;
         public float altitude;
@@ -45,11 +45,11 @@ namespace telnotia
                 Debug.LogError("IntroCamera> MainCamera not exist.");
                 return;
             }
-            mct = introCamera.transform;
+            mainCameraTransform = introCamera.transform;
 
             // Starts behind and above the target; e.g. targetPos (0,0,0), radius 10 and altitude 5
             // give (0,5,-10).
-            mct.position = targetPos - Vector3.forward * radius + Vector3.up * altitude;
+            mainCameraTransform.position = targetPos - Vector3.forward * radius + Vector3.up * altitude;
         }
 
         void Update()
@@ -61,12 +61,12 @@ namespace telnotia
                 return;
             }
 
-            if (mct != null)
+            if (mainCameraTransform != null)
             {
                 // Aiming first and then rotating about world up through targetPos keeps the camera
                 // circling at rotSpeed degrees per second while it faces the target.
-                mct.LookAt(targetPos);
-                mct.RotateAround(targetPos, Vector3.up, Time.unscaledDeltaTime * rotSpeed);
+                mainCameraTransform.LookAt(targetPos);
+                mainCameraTransform.RotateAround(targetPos, Vector3.up, Time.unscaledDeltaTime * rotSpeed);
             }
 
             if (XRSettings.enabled)
@@ -86,15 +86,15 @@ namespace telnotia
 
             if (interrupted)
             {
-                OrbitalCamera camCtrl = transform.parent.GetComponent<OrbitalCamera>();
-                if (camCtrl != null)
+                OrbitalCamera orbitalCamera = transform.parent.GetComponent<OrbitalCamera>();
+                if (orbitalCamera != null)
                 {
-                    camCtrl.targetPos = this.targetPos;
-                    camCtrl.offset = Vector3.zero;
+                    orbitalCamera.targetPos = this.targetPos;
+                    orbitalCamera.offset = Vector3.zero;
                     // Copies yaw into x and pitch into y, the order OrbitalCamera uses, so the
                     // orbit takes over from the same angle and distance without a jump.
-                    camCtrl.orbitAngle = new Vector2(mct.eulerAngles.y,mct.eulerAngles.x);
-                    camCtrl.distance = Vector3.Distance(mct.position, targetPos);
+                    orbitalCamera.orbitAngle = new Vector2(mainCameraTransform.eulerAngles.y,mainCameraTransform.eulerAngles.x);
+                    orbitalCamera.distance = Vector3.Distance(mainCameraTransform.position, targetPos);
                 }
 
                 onInterrupted.Invoke(use,interrupted);

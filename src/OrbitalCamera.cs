@@ -35,8 +35,8 @@ namespace telnotia
         public bool limitGround;
         public float limitGroundY;
 
-        private Transform mct;
-        public Transform MainCameraTransform { get { return mct; } }
+        private Transform mainCameraTransform;
+        public Transform MainCameraTransform { get { return mainCameraTransform; } }
         protected IntroCamera introCamera;
 
         protected bool interactable = true;
@@ -59,9 +59,9 @@ namespace telnotia
                 Debug.LogError("OrbitalCamera> MainCamera not exist!");
                 return;
             }
-            mct = orbitCamera.transform;
+            mainCameraTransform = orbitCamera.transform;
 
-            Vector3 angles = mct.eulerAngles;
+            Vector3 angles = mainCameraTransform.eulerAngles;
             orbitAngle.x = angles.y;
             orbitAngle.y = angles.x;
         }
@@ -75,7 +75,7 @@ namespace telnotia
 
         private void UpdateCamera(float deltaTime)
         {
-            if (mct == null)
+            if (mainCameraTransform == null)
             {
                 return;
             }
@@ -88,10 +88,10 @@ namespace telnotia
             // E.g. zero angles, distance 30 and no pan put the camera at targetPos plus (0,0,-30).
             Vector3 position = rotation * offset + targetPos;
 
-            float deltaPoses = damping * deltaTime;
+            float blend = damping * deltaTime;
 
-            mct.rotation = Quaternion.Lerp(mct.rotation, rotation, deltaPoses);
-            mct.position = Vector3.Lerp(mct.position, position, deltaPoses);
+            mainCameraTransform.rotation = Quaternion.Lerp(mainCameraTransform.rotation, rotation, blend);
+            mainCameraTransform.position = Vector3.Lerp(mainCameraTransform.position, position, blend);
         }
 
         /// <summary>

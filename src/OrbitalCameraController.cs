@@ -69,7 +69,7 @@ namespace telnotia
         }
         private void HandleController()
         {
-            VRRotaionMode();
+            VRRotationMode();
             VRPanningMode();
             VRZoomingMode();
         }
@@ -99,7 +99,7 @@ namespace telnotia
         /// Maps the right-hand pad into slot Left and skips itself while panning holds slot Right,
         /// so rotating and panning never run together.
         /// </summary>
-        private void VRRotaionMode()
+        private void VRRotationMode()
         {
             if (inputElements[Right].on)
             {
@@ -165,7 +165,7 @@ namespace telnotia
 
             if(VRInput.VRKeyState(VRInput.VRKeyCode.PadTouch, Valve.VR.SteamVR_Input_Sources.LeftHand)&&!inputElements[Right].on)
             {
-                inputElements[Right].Pressed((Vector2)VRInput.VRKeyPosition(VRInput.VRKeyCode.PadPosition, Valve.VR.SteamVR_Input_Sources.LeftHand));
+                inputElements[Right].Pressed(VRInput.VRKeyPosition(VRInput.VRKeyCode.PadPosition, Valve.VR.SteamVR_Input_Sources.LeftHand));
             }
             if (VRInput.VRKeyState(VRInput.VRKeyCode.PadTouch, Valve.VR.SteamVR_Input_Sources.LeftHand))
             {
@@ -302,36 +302,36 @@ namespace telnotia
             }
 
             // Only fingers 0 and 1 are tracked; the loop stops at the first higher finger id.
-            foreach(var v in Input.touches)
+            foreach(var touch in Input.touches)
             {
-                if (v.fingerId >= 2)
+                if (touch.fingerId >= 2)
                 {
                     break;
                 }
 
-                if (v.phase == TouchPhase.Began)
+                if (touch.phase == TouchPhase.Began)
                 {
-                    inputElements[v.fingerId].Pressed(v.position);
+                    inputElements[touch.fingerId].Pressed(touch.position);
                 }
-                else if (v.phase == TouchPhase.Moved || v.phase == TouchPhase.Stationary)
+                else if (touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary)
                 {
-                    inputElements[v.fingerId].UpdateDelta(v.position);
+                    inputElements[touch.fingerId].UpdateDelta(touch.position);
                 }
-                else if (v.phase == TouchPhase.Ended || v.phase == TouchPhase.Canceled)
+                else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
                 {
-                    inputElements[v.fingerId].Released(v.position);
+                    inputElements[touch.fingerId].Released(touch.position);
                 }
             }
 
             // Counts held slots: exactly two starts the pinch, one rotates by the held slot's delta, and
             // any count other than two stops a running pinch.
-            int index = 0;
-            foreach (var v in inputElements)
+            int heldCount = 0;
+            foreach (var element in inputElements)
             {
-                if (v.on) index++;
+                if (element.on) heldCount++;
             }
 
-            if (index == 2)
+            if (heldCount == 2)
             {
                 if (co_touchScale == null)
                 {
@@ -341,9 +341,9 @@ namespace telnotia
             else
             {
                 //OnePad
-                if(index == 1)
+                if(heldCount == 1)
                 {
-                    InputElement held = inputElements[0].on ? inputElements[0] : inputElements[1];
+                    InputElement held = inputElements[Left].on ? inputElements[Left] : inputElements[Right];
                     SetRotate(held.deltaPos.x * dragRotSpeed, held.deltaPos.y * dragRotSpeed);
                 }
 
@@ -366,8 +366,8 @@ namespace telnotia
         {
             Vector3 deltaPos = Vector3.zero;
 
-            InputElement left = inputElements[0];
-            InputElement right = inputElements[1];
+            InputElement left = inputElements[Left];
+            InputElement right = inputElements[Right];
             if (left.on && right.on)
             {
                 Vector3 f = left.updatePos - right.updatePos;
@@ -394,9 +394,9 @@ namespace telnotia
                 }
             }
 
-            foreach(var v in inputElements)
+            foreach(var element in inputElements)
             {
-                v.on = false;
+                element.on = false;
             }
         }
     }
