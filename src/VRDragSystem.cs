@@ -274,9 +274,7 @@ namespace telnotia
             Transform content = scrollRect.content;
             Vector3 contentPosition = content.localPosition;
 
-            float TotalContentScrollMoveMaxSize = 0f;
-
-            TotalContentScrollMoveMaxSize = CalculationScrollRectTotalLength();
+            float TotalContentScrollMoveMaxSize = CalculationScrollRectTotalLength();
 
             float contentScrollMoveMaxSize = 0f;
 
@@ -375,8 +373,8 @@ namespace telnotia
 
             switch (scrollType)
             {
-                case ScrollType.Horizontal: { InertiaDirection.y = 0; InertiaDirection.z = 0; var tmp = rectTransform.rect.width; } break;
-                case ScrollType.Vertical: { InertiaDirection.x = 0; InertiaDirection.z = 0; var tmp = rectTransform.rect.height; } break;
+                case ScrollType.Horizontal: { InertiaDirection.y = 0; InertiaDirection.z = 0; } break;
+                case ScrollType.Vertical: { InertiaDirection.x = 0; InertiaDirection.z = 0; } break;
             }
 
             Vector3 parentScale = scrollRect.GetComponentInParent<Canvas>().transform.localScale;
@@ -416,19 +414,17 @@ namespace telnotia
 
         public void InitData()
         {
-            Slider slider_ = GetComponent<Slider>();
-            if (null != slider_)
+            slider = GetComponent<Slider>();
+            if (null != slider)
             {
-                slider = slider_;
                 rectTransform = slider.GetComponent<RectTransform>();
                 dragType = DragType.Slider;
             }
             else
             {
-                ScrollRect scrollRect_ = GetComponent<ScrollRect>();
-                if (null != scrollRect_)
+                scrollRect = GetComponent<ScrollRect>();
+                if (null != scrollRect)
                 {
-                    scrollRect = scrollRect_;
                     scrollRect.movementType = ScrollRect.MovementType.Unrestricted;
                     rectTransform = scrollRect.GetComponent<RectTransform>();
                     dragType = DragType.ScrollRect;
@@ -444,11 +440,7 @@ namespace telnotia
                 }
             }
 
-            DragEvent dragEvent_ = GetComponent<DragEvent>();
-            if (null != dragEvent_)
-            {
-                dragEvent = dragEvent_;
-            }
+            dragEvent = GetComponent<DragEvent>();
         }
     }
 }

@@ -21,7 +21,7 @@ namespace telnotia
 
         }
         PointerEventData pointerEventData;
-        VRPointerData VRpointerData;
+        VRPointerData vrPointerData;
         protected override void Start()
         {
             if (false == XRSettings.enabled)
@@ -30,68 +30,68 @@ namespace telnotia
                 return;
             }
             pointerEventData = new PointerEventData(eventSystem);
-            VRpointerData = new VRPointerData();
+            vrPointerData = new VRPointerData();
         }
 
         public override void Process()
         {
-            UpdatePointerData(VRpointerData);
+            UpdatePointerData(vrPointerData);
         }
         public void HoverBegin(GameObject gameObject, VRPointerData pointerData)
         {
-            VRpointerData = pointerData;
+            vrPointerData = pointerData;
             ExecuteEvents.Execute(gameObject, pointerEventData, ExecuteEvents.pointerEnterHandler);
         }
         public void HoverEnd(GameObject gameObject, VRPointerData pointerData)
         {
-            VRpointerData = pointerData;
+            vrPointerData = pointerData;
             ExecuteEvents.Execute(gameObject, pointerEventData, ExecuteEvents.pointerExitHandler);
         }
         public void PointerClick(GameObject gameObject, VRPointerData pointerData)
         {
-            VRpointerData = pointerData;
+            vrPointerData = pointerData;
             ExecuteEvents.Execute(gameObject, pointerEventData, ExecuteEvents.pointerClickHandler);
         }
         public void PointerDown(GameObject gameObject, VRPointerData pointerData)
         {
-            VRpointerData = pointerData;
+            vrPointerData = pointerData;
             ExecuteEvents.Execute(gameObject, pointerEventData, ExecuteEvents.pointerDownHandler);
         }
         public void PointerUp(GameObject gameObject, VRPointerData pointerData)
         {
-            VRpointerData = pointerData;
+            vrPointerData = pointerData;
             ExecuteEvents.Execute(gameObject, pointerEventData, ExecuteEvents.pointerUpHandler);
         }
 
         public void DragBegin(DragEvent dragObject, VRPointerData pointerData)
         {
-            VRpointerData = pointerData;
+            vrPointerData = pointerData;
             dragObject.OnBeginDrag(pointerEventData);
         }
         public void Drag(DragEvent dragObject, VRPointerData pointerData)
         {
-            VRpointerData = pointerData;
+            vrPointerData = pointerData;
             dragObject.OnDrag(pointerEventData);
         }
         public void DragEnd(DragEvent dragObject, VRPointerData pointerData)
         {
-            VRpointerData = pointerData;
+            vrPointerData = pointerData;
             dragObject.OnEndDrag(pointerEventData);
         }
 
         public void Deselect(GameObject gameObject, VRPointerData pointerData)
         {
-            VRpointerData = pointerData;
+            vrPointerData = pointerData;
             ExecuteEvents.Execute(gameObject, pointerEventData, ExecuteEvents.deselectHandler);
         }
         public void Selected(GameObject gameObject, VRPointerData pointerData)
         {
-            VRpointerData = pointerData;
+            vrPointerData = pointerData;
             ExecuteEvents.Execute(gameObject, pointerEventData, ExecuteEvents.selectHandler);
         }
-        public void Cancle(GameObject gameObject, VRPointerData pointerData)
+        public void Cancel(GameObject gameObject, VRPointerData pointerData)
         {
-            VRpointerData = pointerData;
+            vrPointerData = pointerData;
             ExecuteEvents.Execute(gameObject, pointerEventData, ExecuteEvents.cancelHandler);
         }
 

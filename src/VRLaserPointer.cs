@@ -267,9 +267,7 @@ namespace telnotia
             if (null == scrollRect)
                 return target;
 
-            target = FindScrollRectContent(scrollRect);
-
-            return target;
+            return FindScrollRectContent(scrollRect);
         }
 
         private GameObject FindScrollRectContent(ScrollRect scrollRect)
@@ -324,13 +322,13 @@ namespace telnotia
         /// <summary>
         /// Update the pointerargs settings
         /// </summary>
-        private void UpdatePointerEventArgs(GameObject trans, float dist, bool prvUpdate = true)
+        private void UpdatePointerEventArgs(GameObject target, float dist, bool updatePrevious = true)
         {
-            pointerArgs.target = trans;
+            pointerArgs.target = target;
             pointerArgs.distance = dist;
             pointerArgs.point = transform.position + transform.forward * dist;
 
-            if (prvUpdate)
+            if (updatePrevious)
                 prevPointerArgs = pointerArgs;
         }
 
@@ -382,12 +380,12 @@ namespace telnotia
 
             if (null != laserInfo.cursor.GetComponent<VRCursorState>())
             {
-                VRCursorState vr = laserInfo.cursor.GetComponent<VRCursorState>();
+                VRCursorState cursorState = laserInfo.cursor.GetComponent<VRCursorState>();
 
-                PointerEnter += vr.OnPointerEnter;
-                PointerExit += vr.OnPointerExit;
-                PointerDown += vr.OnPointerDown;
-                PointerUp += vr.OnPointerUp;
+                PointerEnter += cursorState.OnPointerEnter;
+                PointerExit += cursorState.OnPointerExit;
+                PointerDown += cursorState.OnPointerDown;
+                PointerUp += cursorState.OnPointerUp;
             }
         }
 

@@ -66,10 +66,10 @@ namespace telnotia
                     break;
             }
 
-            SteamVR_Behaviour_Pose[] hand = FindObjectsOfType<SteamVR_Behaviour_Pose>();
+            SteamVR_Behaviour_Pose[] hands = FindObjectsOfType<SteamVR_Behaviour_Pose>();
 
-            for (int i = 0; i < hand.Length; i++)
-                hand[i].gameObject.SetActive((camType == CameraType.VR) ? true : false);
+            for (int i = 0; i < hands.Length; i++)
+                hands[i].gameObject.SetActive(camType == CameraType.VR);
         }
 
         private void Update()
@@ -85,13 +85,13 @@ namespace telnotia
         /// </summary>
         public bool DeviceCheck()
         {
-            string check = XRDevice.model;
-            if (0 <= check.IndexOf("VIVE"))
+            string model = XRDevice.model;
+            if (0 <= model.IndexOf("VIVE"))
             {
                 deviceType = DeviceType.Vive;
                 return true;
             }
-            else if (0 <= check.IndexOf("Oculus"))
+            else if (0 <= model.IndexOf("Oculus"))
             {
                 deviceType = DeviceType.Oculus;
                 return true;

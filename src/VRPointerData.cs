@@ -24,7 +24,7 @@ namespace telnotia
         /// <summary>
         /// hover object list
         /// </summary>
-        public List<GameObject> hoverdList;
+        public List<GameObject> hoveredList;
         /// <summary>
         /// pointer enter object
         /// </summary>
@@ -236,7 +236,7 @@ namespace telnotia
         /// <param name="list">Raycast hit list</param>
         private void UpdateHoverList(List<GameObject> list)
         {
-            hoverdList = list;
+            hoveredList = list;
         }
 
         /// <summary>
@@ -340,12 +340,12 @@ namespace telnotia
             if (null != pointerDrag)
                 return;
 
-            for (int i = 0; i < hoverdList.Count; i++)
+            for (int i = 0; i < hoveredList.Count; i++)
             {
-                if (null != hoverdList[i].GetComponent<BlockingMask>())
+                if (null != hoveredList[i].GetComponent<BlockingMask>())
                     return;
 
-                VRDragSystem drag = hoverdList[i].GetComponent<VRDragSystem>();
+                VRDragSystem drag = hoveredList[i].GetComponent<VRDragSystem>();
 
                 if (null != drag)
                 {
@@ -433,7 +433,7 @@ namespace telnotia
 
         public void InitData()
         {
-            hoverdList = new List<GameObject>();
+            hoveredList = new List<GameObject>();
         }
     }
 }

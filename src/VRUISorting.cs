@@ -11,20 +11,20 @@ namespace telnotia
         /// Canvas Sorting distance
         /// </summary>
         /// <param name="canvasList">Sorting List</param>
-        /// <param name="Cam">Camera the distance is measured from</param>
-        public static void CanvasSortingDistance(List<Canvas> canvasList, Camera Cam, SortingType sortingType)
+        /// <param name="cam">Camera the distance is measured from</param>
+        public static void CanvasSortingDistance(List<Canvas> canvasList, Camera cam, SortingType sortingType)
         {
             for (int i = 0; i < canvasList.Count; i++)
             {
                 if (canvasList[i].gameObject.activeSelf)
                 {
-                    float src = (Cam.transform.position - canvasList[i].transform.position).magnitude;
+                    float src = (cam.transform.position - canvasList[i].transform.position).magnitude;
 
                     for (int j = i + 1; j < canvasList.Count; j++)
                     {
                         if (canvasList[j].gameObject.activeSelf)
                         {
-                            float dst = (Cam.transform.position - canvasList[j].transform.position).magnitude;
+                            float dst = (cam.transform.position - canvasList[j].transform.position).magnitude;
                             if (SortingOption(src, dst, sortingType))
                             {
                                 Canvas canvasTemp = canvasList[i];
