@@ -60,13 +60,13 @@ namespace telnotia
                 for (int i = 0; i < paramEvent.GetPersistentEventCount(); i++)
                 {
                     //ParamEvent에 등록한 객체(Rectangle 오브젝트)인 객체를 리턴함.
-                    UnityEngine.Object obj = paramEvent.GetPersistentTarget(i);
+                    UnityEngine.Object target = paramEvent.GetPersistentTarget(i);
 
                     //주어진 객체에 내가 호출하고자 하는 이벤트의 메서드 이름을 참조해서 ,
                     string methodName = paramEvent.GetPersistentMethodName(i);
 
                     //매개변수가 하나 들어오는 메서드를 찾음.
-                    MethodInfo methodInfo = customEvent.GetMethodInfo(methodName, obj, new Type[1] { typeof(EventHandler) });
+                    MethodInfo methodInfo = customEvent.GetMethodInfo(methodName, target, new Type[1] { typeof(EventHandler) });
 
                     if (null == methodInfo)
                         continue;
@@ -74,7 +74,7 @@ namespace telnotia
                     object[] arguments = new object[1] { this };
 
                     //이 메서드 정보 Methodinfo를 객체에 연결해서 인자(arguments)로 호출한다
-                    methodInfo.Invoke(obj, arguments);
+                    methodInfo.Invoke(target, arguments);
                 }
             }
         }

@@ -50,16 +50,16 @@ namespace telnotia
                 return false;
             }
 
-            string recordSeperator = "\\r\\n|\\n\\r|\\n|\\r";
+            string recordSeparator = "\\r\\n|\\n\\r|\\n|\\r";
             string fieldSeparator = ",(?=(?:[^\"]*\"[^\"]*\")*(?![^\"]*\"))";
 
             char[] trimCharacters = { '\"' };
 
             string csvText = csvAsset.text;
 
-            int p = 0;
+            int lineIndex = 0;
 
-            string[] lines = Regex.Split(csvText, recordSeperator);
+            string[] lines = Regex.Split(csvText, recordSeparator);
             foreach (string line in lines)
             {
                 if (line.Length == 0)
@@ -70,13 +70,13 @@ namespace telnotia
                 string[] columns = Regex.Split(line, fieldSeparator);
                 if (columns.Length < 2 || columns[0] == "")
                 {
-                    Debug.LogFormat("LanguagePack.Load> The {0} line needs modification.", p);
+                    Debug.LogFormat("LanguagePack.Load> The {0} line needs modification.", lineIndex);
                     return false;
                 }
 
-                ++p;
+                ++lineIndex;
 
-                string key = columns[0].TrimStart(trimCharacters).TrimEnd(trimCharacters).Replace("\\", ""); ;
+                string key = columns[0].TrimStart(trimCharacters).TrimEnd(trimCharacters).Replace("\\", "");
                 string value = columns[1].TrimStart(trimCharacters).TrimEnd(trimCharacters).Replace("\\", "");
 
                 dic[key] = value;

@@ -5,11 +5,11 @@ namespace telnotia
     // TC6 활성화/비활성화 표시
 	public class ModularTC6 : MonoBehaviour {
 
-		private static bool isTc6Tesing;
+		private static bool isTc6Testing;
 		private static string text;
 
 		void Awake () {
-			isTc6Tesing = false;
+			isTc6Testing = false;
 			text = "TC6 Activation";
 
 			// 화면전환되서 GUI가 초기화되어도 계속 GUI가 표시되도록 
@@ -22,13 +22,13 @@ namespace telnotia
 				Input.GetKey(KeyCode.LeftShift) &&
                  Input.GetKeyDown(KeyCode.Alpha6))
             {
-                isTc6Tesing = !isTc6Tesing;
+                isTc6Testing = !isTc6Testing;
 				checking = false;
 			}
 		}
 
 		void OnGUI(){
-			if (isTc6Tesing == false)
+			if (isTc6Testing == false)
 				return;
 
 			int screenWidth = Screen.width;
@@ -49,7 +49,7 @@ namespace telnotia
         static float startCheckTime;
         static bool checking = false;
 		public static void StartChecking(){
-			if (isTc6Tesing == false)
+			if (isTc6Testing == false)
 				return;
 
 			startCheckTime = Time.realtimeSinceStartup;
@@ -57,11 +57,10 @@ namespace telnotia
 		}        
 
 		public static void EndChecking(){
-			if (isTc6Tesing == false)
+			if (isTc6Testing == false)
 				return;
 
-			float deltaTimeInRealTime = Time.realtimeSinceStartup - startCheckTime;
-			float elapsed = deltaTimeInRealTime;
+			float elapsed = Time.realtimeSinceStartup - startCheckTime;
 			text = string.Format("TC6> Elapsed(sec): {0:0.00000000}", elapsed);
 		}
 

@@ -61,9 +61,9 @@ using System.Linq;
 
 		private void LoadInternal()
 		{
-			var script = GameObject.FindObjectOfType<SoundBucket>();
+			var bucket = GameObject.FindObjectOfType<SoundBucket>();
 			// Without a SoundBucket in the scene, the previous lists stay in use.
-			if (script == null)
+			if (bucket == null)
 			{
 				return;
 			}
@@ -73,8 +73,8 @@ using System.Linq;
 			// s later.
 			removals = sounds.ToList<AudioClip>();
 
-			sounds = script.GetSounds();
-			backgrounds = script.GetBackgrounds();
+			sounds = bucket.GetSounds();
+			backgrounds = bucket.GetBackgrounds();
 
 			float maxLength = 0.0f;
 			foreach (var clip in removals)
@@ -113,26 +113,26 @@ using System.Linq;
 			removals.Clear();
 		}
 
-		public void Play(string clip_name)
+		public void Play(string clipName)
 		{
 			Load();
 			// Lookup is by exact clip name; a missing name only logs. PlayOneShot lets effects
 			// overlap each other and the background clip.
-			AudioClip clip = sounds.Find(x => x.name.Equals(clip_name));
+			AudioClip clip = sounds.Find(x => x.name.Equals(clipName));
 			if (clip == null)
 			{
-				Debug.LogFormat("<color=red>SoundManager.Play> AudioClip({0}) Not found. \nPlease describe 'SoundManager.Instance.Play()' in the Start Function.</color>", clip_name);
+				Debug.LogFormat("<color=red>SoundManager.Play> AudioClip({0}) Not found. \nPlease describe 'SoundManager.Instance.Play()' in the Start Function.</color>", clipName);
 				return;
 			}
 			audioSource.PlayOneShot(clip);
 		}
-		public void PlayBackground(string clip_name)
+		public void PlayBackground(string clipName)
 		{
 			Load();
-			AudioClip clip = backgrounds.Find(x => x.name.Equals(clip_name));
+			AudioClip clip = backgrounds.Find(x => x.name.Equals(clipName));
 			if (clip == null)
 			{
-				Debug.LogFormat("<color=red>SoundManager.PlayBackground> AudioClip({0}): Not found. \nPlease describe 'SoundManager.Instance.PlayBackground()' in the Start Function.</color>", clip_name);
+				Debug.LogFormat("<color=red>SoundManager.PlayBackground> AudioClip({0}): Not found. \nPlease describe 'SoundManager.Instance.PlayBackground()' in the Start Function.</color>", clipName);
 				return;
 			}
 			// Assigning a clip and calling Play replaces any background already playing and starts

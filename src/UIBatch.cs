@@ -28,40 +28,40 @@ namespace telnotia
             enabled = false;
         }
 
-        public void ButtonBacth(BacthDirection bacthDir)
+        public void ButtonBacth(BacthDirection batchDirection)
         {
-            Vector3 center = FindCenterPosition(bacthDir);
+            Vector3 center = FindCenterPosition(batchDirection);
 
             for (int i = 0; i < childButtonList.Count; i++)
             {
                 Vector3 curVec = childButtonList[i].transform.localPosition;
 
-                if (center[(int)bacthDir] > curVec[(int)bacthDir])
+                if (center[(int)batchDirection] > curVec[(int)batchDirection])
                 {
                     float w = Mathf.Abs(Vector3.Distance(center, curVec));
-                    curVec[(int)bacthDir] += w;
-                    curVec[(int)bacthDir] -= w * uiScale;
+                    curVec[(int)batchDirection] += w;
+                    curVec[(int)batchDirection] -= w * uiScale;
                     childButtonList[i].transform.localPosition = curVec;
                 }
 
-                else if (center[(int)bacthDir] < curVec[(int)bacthDir])
+                else if (center[(int)batchDirection] < curVec[(int)batchDirection])
                 {
                     float w = Mathf.Abs(Vector3.Distance(center, curVec));
-                    curVec[(int)bacthDir] -= w;
-                    curVec[(int)bacthDir] += w * uiScale;
+                    curVec[(int)batchDirection] -= w;
+                    curVec[(int)batchDirection] += w * uiScale;
                     childButtonList[i].transform.localPosition = curVec;
                 }
             }
         }
 
-        public void ButtonOrderSorting(BacthDirection bacthDir)
+        public void ButtonOrderSorting(BacthDirection batchDirection)
         {
             for (int i = 0; i < childButtonList.Count; i++)
             {
                 for (int j = 0; j < childButtonList.Count - 1; j++)
                 {
-                    float previous = childButtonList[j].transform.position[(int)bacthDir];
-                    float next = childButtonList[j + 1].transform.position[(int)bacthDir];
+                    float previous = childButtonList[j].transform.position[(int)batchDirection];
+                    float next = childButtonList[j + 1].transform.position[(int)batchDirection];
 
                     if (previous > next)
                     {
@@ -80,15 +80,15 @@ namespace telnotia
             {
                 childButtonList[i].transform.localScale = new Vector3(uiScale, uiScale, uiScale);
 
-                UIHoverEvent hvEvent = childButtonList[i].GetComponent<UIHoverEvent>();
+                UIHoverEvent hoverEvent = childButtonList[i].GetComponent<UIHoverEvent>();
 
-                if (null == hvEvent)
+                if (null == hoverEvent)
                 {
                     continue;
                 }
 
-                hvEvent.defaultScale = childButtonList[i].transform.localScale;
-                hvEvent.hoverScale = childButtonList[i].transform.localScale.x * hvEvent.hoverScale;
+                hoverEvent.defaultScale = childButtonList[i].transform.localScale;
+                hoverEvent.hoverScale = childButtonList[i].transform.localScale.x * hoverEvent.hoverScale;
             }
         }
 
@@ -121,7 +121,7 @@ namespace telnotia
             }
         }
 
-        public Vector3 FindCenterPosition(BacthDirection bacthDir)
+        public Vector3 FindCenterPosition(BacthDirection batchDirection)
         {
             Vector3 sumVec = Vector3.zero;
 
